@@ -13,7 +13,6 @@ using System.Timers;
 
 using MembershipServicesClient;
 using ConversationBase;
-using SimpleInlineFormatter;
 using System.Windows.Media;
 
 using MessageWindow;

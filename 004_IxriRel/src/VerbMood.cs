@@ -6,6 +6,7 @@ namespace IxriRel {
   public enum VerbMood {
     [EnumDisplayName("Indicative")] Indicative,
     [EnumDisplayName("Command")] Imperative,
-    [EnumDisplayName("Subjunctive")] Subjunctive
+    [EnumDisplayName("Subjunctive")] Subjunctive,
+    [EnumDisplayName("Subjunctive")] Suspended = Subjunctive
   }
 }

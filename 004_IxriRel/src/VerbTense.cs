@@ -19,6 +19,8 @@ namespace IxriRel {
     [EnumDisplayName("Perfect Infinitive")] PerfectInfinitive,
     [EnumDisplayName("Preterite Progressive")] PreteriteProgressive,
     [EnumDisplayName("Future Progressive")] FutureProgressive,
-    [EnumDisplayName("Conditional Progressive")] ConditionalProgressive
+    [EnumDisplayName("Conditional Progressive")] ConditionalProgressive,
+    [EnumDisplayName("Past")] Past = Preterite,
+    [EnumDisplayName("Preterite Progressive")] PastProgressive = PreteriteProgressive
   }
 }

@@ -27,7 +27,7 @@ namespace IxriRel
 		/// <summary>
 		/// Reading this creates the folder if it is missing, so every read touches the file system.
 		/// </summary>
-		private static string DefaultCompanySharedDataPath
+		internal static string DefaultCompanySharedDataPath
 		{
 			get
 			{

@@ -13,7 +13,11 @@ namespace IxriRel
         /// bitwise test for Errors is true for both.
         /// </summary>
         UserAction = 8 + 4,
-        Debug = 16 + 8 + 4 // 28
+        Debug = 16 + 8 + 4, // 28
+        /// <summary>
+        /// Every kind of item: errors, user actions, debug and logging errors (30).
+        /// </summary>
+        Complete = Debug + LoggingError
     }
 
     [Flags()]
@@ -23,6 +27,7 @@ namespace IxriRel
         File = 2,
         WebService = 4,
         EventLog = 8,
+        FileOnly = File,
         // combinations below this line
         ReleaseMode = 1,
         ClientAssistant = 4,

@@ -59,6 +59,7 @@ namespace MembershipServicesClient
     LorreZo,
     Sonrie,
     WebDictionaries,
-    CreativeJournalEditor
+    CreativeJournalEditor,
+    SpanishFluencyPrep
   }
 }

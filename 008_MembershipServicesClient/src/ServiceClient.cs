@@ -23,7 +23,6 @@ using MembershipModels;
 using Newtonsoft.Json;
 using IxtaTo;
 using PortalHelpMgr;
-using MembershipHelp;
 using MessageWindow;
 
 using Amazon.Runtime;

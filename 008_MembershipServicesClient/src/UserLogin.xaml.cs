@@ -8,7 +8,6 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using MessageWindow;
 using IxriRel;
-using MembershipHelp;
 
 namespace MembershipServicesClient
 {

@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using ConversationBase.Resources;
 using Point = System.Windows.Point;
 using Size = System.Drawing.Size;
 

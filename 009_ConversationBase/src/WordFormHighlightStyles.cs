@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Documents;
 using System.Windows.Media;
-using ConversationBase.Resources;
 
 namespace ConversationBase
 {

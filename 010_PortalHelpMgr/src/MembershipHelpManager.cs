@@ -192,12 +192,14 @@ namespace PortalHelpMgr
             Tutorial,
             Voices,
             Pares,
+            Membership = Login,
         }
 
         public enum HelpFileFormat
         {
             Chm = 0,
             Pdf,
+            chm = Chm,
         }
 
         /// <summary>

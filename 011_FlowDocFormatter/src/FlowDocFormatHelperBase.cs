@@ -36,7 +36,8 @@ namespace FlowDocFormatter
 			Underline,
 			Whispered,
 			TableColHeaderStyle,
-			AppName
+			AppName,
+			Heading
 		}
 
 		protected FontFamily _defaultFontFamily;
@@ -702,6 +703,15 @@ namespace FlowDocFormatter
 					setter = new Setter { Property = TextElement.FontSizeProperty, Value = 24d };
 					style.Setters.Add(setter);
 					setter = new Setter { Property = TextElement.FontWeightProperty, Value = FontWeights.DemiBold };
+					style.Setters.Add(setter);
+					break;
+
+				case BasicStyle.Heading:
+					setter = new Setter { Property = TextElement.ForegroundProperty, Value = WpfUIHelpers.GetFrozenBrush(Color.FromRgb(128, 0, 0)) };
+					style.Setters.Add(setter);
+					setter = new Setter { Property = TextElement.FontSizeProperty, Value = 20d };
+					style.Setters.Add(setter);
+					setter = new Setter { Property = TextElement.FontWeightProperty, Value = FontWeights.Bold };
 					style.Setters.Add(setter);
 					break;
 

@@ -5,7 +5,7 @@ namespace MembershipModels
     /// </summary>
     public class DesktopAppRegistration
     {
-        public enum RegistrationMessage { RegistrationSuccessfull, MachineAlreadyRegisteredToThisAccount, AccountAlreadyHasMaxNumberMachines, MemberAccountDoesntMatchDesktopAccount, ErrorDuringRegistration }
+        public enum RegistrationMessage { RegistrationSuccessfull, MachineAlreadyRegisteredToThisAccount, AccountAlreadyHasMaxNumberMachines, MemberAccountDoesntMatchDesktopAccount, ErrorDuringRegistration, NewUser, ExistingUser, MaxRegistrationsAlreadyOccurred, MemberNameDoesNotExist }
         
         public string RegistrationToken { get; set; }
         public string MachineId { get; set; }

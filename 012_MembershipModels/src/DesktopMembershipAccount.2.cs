@@ -8,7 +8,7 @@ namespace MembershipModels
     /// Status accepts only the four STATUS_ constants. Until it is set it stays null, so IsActive
     /// and IsPaused would throw.
     /// </summary>
-    public class DesktopMembershipAccount
+    public partial class DesktopMembershipAccount
     {
         public const string STATUS_ENABLED = "active";
         public const string STATUS_PAUSED = "suspended";

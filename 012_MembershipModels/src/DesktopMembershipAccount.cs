@@ -5,7 +5,7 @@ namespace MembershipModels
     /// <summary>
     /// One desktop account with the times it was created and last logged in.
     /// </summary>
-    public class DesktopMembershipAccount
+    public partial class DesktopMembershipAccount
     {
         public string MemberId { get; set; }
         public string UserName { get; set; }

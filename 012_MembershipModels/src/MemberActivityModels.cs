@@ -38,6 +38,10 @@ namespace MembershipModels
 
         CreativeJournal = 18,
         CreativeJournalSpeaking = 21,
+        /// <summary>
+        /// Names Reading: the receptive activities up to it count toward enjoyment feedback.
+        /// </summary>
+        Nonfiction = Reading,
 
         /// <summary>
         /// Kept far from the real activities so new ones can be numbered above 21 without

@@ -10,11 +10,6 @@ using IxriRel;
 namespace MessageWindow
 {
     /// <summary>
-    /// Default leaves the text block's current brushes as they are; it does not reset them.
-    /// </summary>
-    public enum MessageColorPattern { Default, GoldAndBlue, PinkAndRed }
-
-    /// <summary>
     /// Interaction logic for GlowMessage.xaml
     /// </summary>
     public partial class GlowMessage : UserControl
