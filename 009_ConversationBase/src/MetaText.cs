@@ -114,11 +114,9 @@ namespace ConversationBase {
                 }
 
                 int lastIndex = _wordFormLocations.Count - 1;
-                if (lastIndex < 0) {
-                    lastIndex = 0;
-                }
 
-                if (_wordFormLocations[lastIndex] < length - 1 && length > 0) {
+                // A text of one word has no boundary, so its end is the only entry.
+                if (lastIndex < 0 || _wordFormLocations[lastIndex] < length - 1) {
                     // The final character's index is appended when the last recorded offset lies
                     // before it, so lookups near the end still find an entry.
                     _wordFormLocations.Add(length - 1);
