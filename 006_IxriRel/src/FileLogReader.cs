@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text;
 
 // ReSharper disable once CheckNamespace
 namespace IxriRel
@@ -31,7 +32,7 @@ namespace IxriRel
                 if (logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3)
                 {
                     _sessionStart = ExtractPlainTextSessionStart(logStrings[2]);
-                    ProcessPlainTextStrings(logStrings, AddLoggedItem);
+                    ProcessLogStrings(logStrings, AddLoggedItem);
                 }
                 else
                 {
@@ -52,7 +53,7 @@ namespace IxriRel
                 if (logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3)
                 {
                     _sessionStart = ExtractPlainTextSessionStart(logStrings[2]);
-                    ProcessPlainTextStrings(logStrings, AddLoggedItem);
+                    ProcessLogStrings(logStrings, AddLoggedItem);
                 }
                 else
                 {
@@ -116,10 +117,16 @@ namespace IxriRel
                 return new TimeSpan();
         }
 
+        /// <summary>
+        /// The readable form leaves the text after the level token unencoded; it is encoded here
+        /// into the log string form that the log items parse.
+        /// </summary>
         private void AddLoggedPlainTextItem(string logString)
         {
             try
             {
+                var tokenEnd = logString.IndexOf('|') + 1;
+                logString = logString.Substring(0, tokenEnd) + Convert.ToBase64String(Encoding.UTF8.GetBytes(logString.Substring(tokenEnd)));
                 LogItem logItem = ConversationLogger.CreateLogItemFromLogString(logString);
                 var item = new LoggedItem(logItem, _sessionStart);
                 _items.Add(item);
@@ -131,14 +138,30 @@ namespace IxriRel
         }
 
         /// <summary>
-        /// START: and END: lines are session markers, not items, so they are skipped.
+        /// START: and END: lines are session markers, not items, so they are skipped. A readable
+        /// error runs from its PTF: line up to the line that starts the next item, and is handed on
+        /// whole.
         /// </summary>
         private static void ProcessLogStrings(string[] logStrings, Action<string> method)
         {
             var stringsCount = logStrings.Length;
             for (int i = 0; i < stringsCount; i++)
                 if (!(logStrings[i].StartsWith("START:") || logStrings[i].StartsWith("END:")))
-                    method.Invoke(logStrings[i]);
+                {
+                    var next = i + 1;
+                    if (logStrings[i].StartsWith(PlainTextFlag))
+                        while (next < stringsCount && !StartsLogItem(logStrings[next])) next++;
+                    method.Invoke(string.Join(Environment.NewLine, logStrings, i, next - i));
+                    i = next - 1;
+                }
+        }
+
+        private static bool StartsLogItem(string line)
+        {
+            int level;
+            var tokenPos = line.IndexOf('|');
+            return line.StartsWith(PlainTextFlag) || line.StartsWith("START:") || line.StartsWith("END:")
+                || (tokenPos > 0 && tokenPos < 4 && int.TryParse(line.Substring(0, tokenPos), out level));
         }
 
         /// <summary>
@@ -157,6 +180,16 @@ namespace IxriRel
         /// </summary>
         private void AddLoggedItem(string logString)
         {
+            if (logString.StartsWith(PlainTextFlag))
+            {
+                ProcessPlainTextStrings(logString.Split(new[] { Environment.NewLine }, StringSplitOptions.None), null);
+                return;
+            }
+            if (logString.Contains(LogItem.Delimiter))
+            {
+                AddLoggedPlainTextItem(logString);
+                return;
+            }
             try
             {
                 LogItem logItem = ConversationLogger.CreateLogItemFromLogString(logString);

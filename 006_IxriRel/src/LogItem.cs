@@ -94,7 +94,7 @@ namespace IxriRel
             Level = itemLevel;
         }
 
-        protected static string Delimiter { get { return _delimiterThatsLikelySafe; } }
+        protected internal static string Delimiter { get { return _delimiterThatsLikelySafe; } }
 
         protected static string GetLevelToken(ConversationLogLevel level)
         {
