@@ -219,6 +219,7 @@ namespace MembershipModels
                 case ImmersionActivity.Sonrie:
                 case ImmersionActivity.FindWordMeanings:
                 case ImmersionActivity.CreativeJournal:
+                case ImmersionActivity.CreativeJournalSpeaking:
                     return ImmersionActivityType.Dynamic;
                 default:
                     throw new ArgumentException();
