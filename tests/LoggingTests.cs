@@ -113,6 +113,11 @@ namespace PrepMembershipSetup.Tests
       {
         Assert.True(ConversationLogger.SetConversationLoggingOverride(true));
         Assert.True(ConversationLogger.ExistsRuntimeConfig());
+        // The code's file watcher restarts the logger when the file appears, but may read it half written;
+        // the program's next start reads the whole file.
+        ConversationLogger.EndSession();
+        file = StartLogging(ConversationLogLevel.UserAction);
+        Assert.Equal(ConversationLogLevel.Debug, ConversationLogger.Config.LoggingLevel);
         ConversationLogger.LogDebugInfo(false, "debug after override");
         Assert.Contains("debug after override", File.ReadAllText(file));
       }

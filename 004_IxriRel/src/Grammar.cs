@@ -208,8 +208,8 @@ namespace IxriRel
         {
             bool? isPresentParticiple;
             isPresentParticiple = null;
-            // In position one, the placeholder means present and "T" means past; position two maps
-            // the placeholder to true and "I" to false.
+            // In position one, the placeholder means present and "T" means past; in position two the
+            // placeholder means regular and "I" irregular, as Participle.ToString writes them.
             if (t.ModifierOne.Equals(TokenPlaceholderTag)) isPresentParticiple = true;
             if (t.ModifierOne.Equals("T")) isPresentParticiple = false;
 
@@ -217,8 +217,8 @@ namespace IxriRel
 
             bool? isIrregular;
             isIrregular = null;
-            if (t.ModifierTwo.Equals(TokenPlaceholderTag)) isIrregular = true;
-            if (t.ModifierTwo.Equals("I")) isIrregular = false;
+            if (t.ModifierTwo.Equals(TokenPlaceholderTag)) isIrregular = false;
+            if (t.ModifierTwo.Equals(Participle.IrregularParticipleTag)) isIrregular = true;
 
             if (!isIrregular.HasValue) throw new ApplicationException("Invalid Participle tag in 'Regular or Irregular' position: " + t.ToString());
 

@@ -85,6 +85,8 @@ namespace IxriRel
             // Overwrites the file in Windows-1252 encoding.
             using (var sw = new StreamWriter(filespec, false, System.Text.Encoding.GetEncoding(1252)))
             {
+                // The reader splits lines on CRLF, so every platform writes CRLF.
+                sw.NewLine = "\r\n";
                 sw.WriteLine(_lexicalReader.Header.ToString());
 
                 foreach (var section in _lexicalReader.Sections)

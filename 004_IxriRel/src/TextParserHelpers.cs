@@ -53,7 +53,7 @@ namespace IxriRel
             // then the word, which must end in punctuation or a single space. A paragraph whose
             // last word has no trailing space or punctuation would not match, which is why callers
             // append a space.
-            _paragraphTokenParser = new Regex(@"(?<translation>\[[:',|()\-\w\s]*\])*(?<grammar>(?:\{[_() :\w]+?\})*)(?<word>[-]?[']?[¡¿]{0,1}[\p{L}'\-:p{N}\(\)]+?(?:(?:\?\!\.,)|(?:[.?!,']{1,3}[']?[-]?)|(?:[']{0,1}[ ]{1}))[ ]*)",
+            _paragraphTokenParser = new Regex(@"(?<translation>\[[:',|()\-\w\s]*\])*(?<grammar>(?:\{[_() :\w]+?\})*)(?<word>[-]?[']?[¡¿]{0,1}[\p{L}'\-:\p{N}\(\)]+?(?:(?:\?\!\.,)|(?:[.?!,']{1,3}[']?[-]?)|(?:[']{0,1}[ ]{1}))[ ]*)",
                 RegexOptions.Compiled);
             // Function is exactly one word character and the argument allows letters, digits,
             // spaces and "~" only; a tag with other punctuation is skipped by GetTags.
@@ -543,9 +543,8 @@ namespace IxriRel
                 }
 
                 // Characters inside any brackets (translations, grammar, codes, speaker key) are
-                // skipped so a word inside a translation is not mistaken for the text word. Note
-                // text[i] is indexed while i runs to textPlus1's length.
-                if (_bracketChecker.IsCharBracketed(text[i])) continue;
+                // skipped so a word inside a translation is not mistaken for the text word.
+                if (_bracketChecker.IsCharBracketed(textPlus1[i])) continue;
 
                 wordLength = rawWordForms[j].Word.Length;
 

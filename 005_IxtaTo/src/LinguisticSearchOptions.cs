@@ -142,6 +142,17 @@ namespace IxtaTo
             // then the diminutive suffixes
             if (searchSpec.Length >= 6)
             {
+                if (searchSpec.Length >= 7)
+                {
+                    if (searchSpec.EndsWith("quito") || searchSpec.EndsWith("quita"))
+                    {
+                        // Puts back the "c" that turns into "qu", e.g. "poquito" becomes "poco"; checked
+                        // before "ito", which would otherwise take it first.
+                        tryThis = searchSpec.Substring(0, searchSpec.Length - 5) + "c" + searchSpec.Substring(searchSpec.Length - 1, 1);
+                        return true;
+                    }
+                }
+
                 // "cito"/"cita" are checked before "ito"/"ita" because the shorter ending would
                 // also match them and leave a stray "c".
                 if (searchSpec.EndsWith("cito") || searchSpec.EndsWith("cita"))
@@ -161,16 +172,6 @@ namespace IxtaTo
                 {
                     tryThis = searchSpec.Substring(0, searchSpec.Length - 4) + searchSpec.Substring(searchSpec.Length - 1, 1);
                     return true;
-                }
-
-                if (searchSpec.Length >= 7)
-                {
-                    if (searchSpec.EndsWith("quito") || searchSpec.EndsWith("quita"))
-                    {
-                        // Puts back the "c" that turns into "qu", e.g. "poquito" becomes "poco".
-                        tryThis = searchSpec.Substring(0, searchSpec.Length - 5) + "c" + searchSpec.Substring(searchSpec.Length - 1, 1);
-                        return true;
-                    }
                 }
             }
 
