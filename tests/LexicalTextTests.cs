@@ -14,7 +14,7 @@ namespace PrepMembershipSetup.Tests
   {
     private const string Header = "[c Conv7][i La casa~The house][A Ana][B Beto][e]";
     private const string FirstParagraph = "<A>[the]la {N0____()}casa [2:is big]{V00__I(ser)}es grande. ¿(b)Tienes 3 perros?";
-    private const string SecondParagraph = "<B>[yes]sí, {PD1}{U1}lo {GT____(hablar)}hablado.";
+    private const string SecondParagraph = "<B>[yes]sí, {PD1}{U1}lo {F502}{GT____(hablar)}hablado.";
     private const string Sample = Header + "\r\n" + FirstParagraph + "\r\n" + SecondParagraph + "\r\n[z]\r\n";
 
     private static string WriteSample(TempFolder folder)
@@ -51,6 +51,9 @@ namespace PrepMembershipSetup.Tests
         Assert.Equal(VerbConjugationPattern.Irregular, verb.ConjugationPattern);
         Assert.Equal("1", reader[8].NonStandardUsageId);
         Assert.True(reader[9].GrammarItems.Single() is Participle);
+        Assert.Equal("502", reader[9].IndexCard.Id);
+        Assert.True(reader[4].FontInfo.Bold);
+        Assert.Equal("¿Tienes", reader[4].TextWithPunctuation);
 
         var span = reader.GetWord(reader[3]);
         Assert.Equal("es grande", span.Text);
