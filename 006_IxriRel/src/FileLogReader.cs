@@ -29,16 +29,10 @@ namespace IxriRel
             {
                 // Plain text needs at least three lines because the session start is read from the
                 // third.
-                if (logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3)
-                {
-                    _sessionStart = ExtractPlainTextSessionStart(logStrings[2]);
-                    ProcessLogStrings(logStrings, AddLoggedItem);
-                }
-                else
-                {
-                    _sessionStart = ExtractSessionStart(logStrings[0]);
-                    ProcessLogStrings(logStrings, AddLoggedItem);
-                }
+                _sessionStart = logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3
+                    ? ExtractPlainTextSessionStart(logStrings[2])
+                    : ExtractSessionStart(logStrings[0]);
+                ProcessLogStrings(logStrings, AddLoggedItem);
             }
             // Remembers how many items were loaded so Refresh can skip lines it already read.
             _itemCount = _items.Count;
@@ -50,16 +44,10 @@ namespace IxriRel
             string[] logStrings = GetLogStrings();
             if (logStrings.Length > 0)
             {
-                if (logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3)
-                {
-                    _sessionStart = ExtractPlainTextSessionStart(logStrings[2]);
-                    ProcessLogStrings(logStrings, AddLoggedItem);
-                }
-                else
-                {
-                    _sessionStart = ExtractSessionStart(logStrings[0]);
-                    ProcessLogStrings(logStrings, AddLoggedItem);
-                }
+                _sessionStart = logStrings[0].StartsWith(PlainTextFlag) && logStrings.Length >= 3
+                    ? ExtractPlainTextSessionStart(logStrings[2])
+                    : ExtractSessionStart(logStrings[0]);
+                ProcessLogStrings(logStrings, AddLoggedItem);
             }
             _itemCount = _items.Count;
         }

@@ -106,7 +106,7 @@ namespace MembershipWebServiceStandIn
       string body;
       using (var reader = new StreamReader(request.InputStream, Encoding.UTF8)) body = reader.ReadToEnd();
       var path = request.Url.AbsolutePath.Trim('/');
-      var reply = new Reply(HttpStatusCode.NotFound, "Resource not found");
+      var reply = NotFound();
       try
       {
         lock (_lock)
@@ -212,7 +212,7 @@ namespace MembershipWebServiceStandIn
         case "mergeables":
           return Mergeables(method, s, body);
       }
-      return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return NotFound();
     }
 
     /// <summary>The user of Basic credentials "user:secret", or null when either part is missing.</summary>
@@ -255,7 +255,7 @@ namespace MembershipWebServiceStandIn
     private Reply Voices(string name)
     {
       var file = VoicesFolder == null ? null : Path.Combine(VoicesFolder, Path.GetFileName(name));
-      if (file == null || !File.Exists(file)) return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      if (file == null || !File.Exists(file)) return NotFound();
       return Json(new VoicesData
       {
         Version = File.GetLastWriteTimeUtc(file).Ticks.ToString(),
@@ -278,11 +278,11 @@ namespace MembershipWebServiceStandIn
         // The server's timestamp is the newest of the user's stored imports.
         var times = _flashcardImports.Keys.Where(k => k.StartsWith(s[1] + FlashcardsDataImportPackage.Delimiter))
           .Select(FlashcardsDataImportPackage.ParseLatestFiletimeFromName).ToList();
-        return times.Count == 0 ? new Reply(HttpStatusCode.NotFound, "Resource not found") : Ok(times.Max().ToString());
+        return times.Count == 0 ? NotFound() : Ok(times.Max().ToString());
       }
       if (s.Length == 3 && _flashcardImports.TryGetValue(s[2], out var stored))
         return Ok(stored.GetS3Data());
-      return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return NotFound();
     }
 
     private Reply ImmersionBlocks(string method, string[] s, string body)
@@ -299,7 +299,7 @@ namespace MembershipWebServiceStandIn
         foreach (var block in blocks.Take(count)) _immersionBlocks.Remove(block);
         return Ok(Math.Min(count, blocks.Count).ToString());
       }
-      return method == "GET" && s.Length == 2 ? Json(blocks) : new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return method == "GET" && s.Length == 2 ? Json(blocks) : NotFound();
     }
 
     /// <summary>A project is found by its user and either its id or its version.</summary>
@@ -312,14 +312,14 @@ namespace MembershipWebServiceStandIn
         _projects.Add(package);
         return Ok("Saved");
       }
-      if (s.Length != 3) return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      if (s.Length != 3) return NotFound();
       var found = _projects.Where(p => p.UserId == s[1] && (p.ProjectId == s[2] || p.Version.ToString() == s[2])).ToList();
       if (method == "DELETE")
       {
         found.ForEach(p => _projects.Remove(p));
-        return found.Count > 0 ? Ok("Deleted") : new Reply(HttpStatusCode.NotFound, "Resource not found");
+        return found.Count > 0 ? Ok("Deleted") : NotFound();
       }
-      return found.Count > 0 ? Ok(found.Last().SerializedData) : new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return found.Count > 0 ? Ok(found.Last().SerializedData) : NotFound();
     }
 
     /// <summary>
@@ -340,7 +340,7 @@ namespace MembershipWebServiceStandIn
       {
         case 2:
           var newest = _binaryFileOrder.LastOrDefault(k => k.EndsWith("/" + s[1]));
-          return newest == null ? new Reply(HttpStatusCode.NotFound, "Resource not found") : Ok(newest.Substring(0, newest.LastIndexOf('/')));
+          return newest == null ? NotFound() : Ok(newest.Substring(0, newest.LastIndexOf('/')));
         case 3:
           return Ok(_binaryFiles.ContainsKey(s[1] + "/" + s[2]) ? "true" : "false");
         case 4:
@@ -349,7 +349,7 @@ namespace MembershipWebServiceStandIn
         case 5:
           return Json(_binaryFileOrder.Where(k => k.EndsWith("/" + s[1])).Select(k => k.Substring(0, k.LastIndexOf('/'))).ToList());
       }
-      return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return NotFound();
     }
 
     /// <summary>GET id/localVersion gives the data only when the stored version is newer.</summary>
@@ -361,7 +361,7 @@ namespace MembershipWebServiceStandIn
         _versionedData[resource + "/" + package.Name] = package;
         return Ok("Saved");
       }
-      if (s.Length != 3 || !int.TryParse(s[2], out var localVersion)) return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      if (s.Length != 3 || !int.TryParse(s[2], out var localVersion)) return NotFound();
       if (!_versionedData.TryGetValue(resource + "/" + s[1], out var stored)) return Ok(TransportPackage.DataNotFound);
       return Ok(stored.Version > localVersion ? stored.SerializedData : "NoNewerVersion:" + stored.Version);
     }
@@ -378,7 +378,7 @@ namespace MembershipWebServiceStandIn
       var mine = s.Length > 1 ? _tutorials.Where(t => t.UserId == s[1]).ToList() : new List<TutorialSessionPackage>();
       if (s.Length == 2) return Json(mine.Select(t => new KeyValuePairClass(t.SessionId, t.SessionName)).ToList());
       var tutorial = s.Length == 3 ? mine.FirstOrDefault(t => t.SessionId == s[2]) : null;
-      return tutorial == null ? new Reply(HttpStatusCode.NotFound, "Resource not found") : Ok(tutorial.SerializedData);
+      return tutorial == null ? NotFound() : Ok(tutorial.SerializedData);
     }
 
     private Reply Mergeables(string method, string[] s, string body)
@@ -402,7 +402,7 @@ namespace MembershipWebServiceStandIn
         _mergeables.Remove(s[1]);
         return Ok("Deleted");
       }
-      return new Reply(HttpStatusCode.NotFound, "Resource not found");
+      return NotFound();
     }
 
     /// <summary>
@@ -446,6 +446,8 @@ namespace MembershipWebServiceStandIn
     }
 
     private static Reply Ok(string text) => new Reply(HttpStatusCode.OK, text);
+
+    private static Reply NotFound() => new Reply(HttpStatusCode.NotFound, "Resource not found");
 
     private static Reply Json(object value) => new Reply(HttpStatusCode.OK, JsonConvert.SerializeObject(value), "application/json");
 
