@@ -51,6 +51,7 @@ namespace PrepMembershipSetup.Tests
       Assert.Equal("Que pasa", StringHelpers.RemoveSpanishPunctuation("¿Qué pasa?").Replace("é", "e"));
       Assert.Equal("hola amigo", StringHelpers.RemovePunctuation("¡hola, (amigo)!"));
       Assert.Equal(3, StringHelpers.IndexOf("nino", "el niño", FindOptions.IgnoreAccents));
+      Assert.Equal(6, StringHelpers.IndexOf("verguenza", "me da vergüenza", FindOptions.IgnoreAccents));
       Assert.Equal(-1, StringHelpers.IndexOf("Niño", "el niño", FindOptions.MatchCase));
       Assert.Equal(3, StringHelpers.IndexOf("casa blanca", "la casa blanca", FindOptions.MatchWholeWord));
       Assert.Equal(-1, StringHelpers.IndexOf("cas", "la casa", FindOptions.MatchWholeWord));

@@ -97,7 +97,7 @@ namespace PrepMembershipSetup.Tests
     [Fact]
     public void GrammarCodesParseAndWriteBack()
     {
-      foreach (var code in new[] { "{V23R_I(ir)}", "{N0____()}", "{PI2}", "{G_I___(ir)}", "{GT____(hablar)}" })
+      foreach (var code in new[] { "{V23R_I(ir)}", "{N0____()}", "{N1____(mano)}", "{PI2}", "{G_I___(ir)}", "{GT____(hablar)}" })
         Assert.Equal(code, Grammar.Parse(code).ToString());
 
       var participle = (Participle)Grammar.Parse("{G_I___(ir)}");

@@ -129,6 +129,28 @@ namespace PrepMembershipSetup.Tests
     }
 
     [Fact]
+    public void DisabledRuntimeOverrideIsIgnored()
+    {
+      var message = string.Empty;
+      EventHandler<LoggerStateChangedEventArgs> started = (sender, args) => message = args.Message;
+      new ConversationLoggerRuntimeConfig { IsEnabled = false, LoggingLevel = ConversationLogLevel.Debug }.Save(ConversationLogConfig.GetDefaultRuntimeConfigPath());
+      ConversationLogger.LoggerStateChanged += started;
+      try
+      {
+        StartLogging(ConversationLogLevel.UserAction);
+        Assert.Equal(ConversationLogLevel.UserAction, ConversationLogger.Config.LoggingLevel);
+        Assert.Contains("ignored because IsEnabled was set to False", message);
+      }
+      finally
+      {
+        ConversationLogger.LoggerStateChanged -= started;
+        // Ended first, so that no file watcher restarts the logger when the file goes.
+        ConversationLogger.EndSession();
+        File.Delete(ConversationLogConfig.GetDefaultRuntimeConfigPath());
+      }
+    }
+
+    [Fact]
     public void ExceptionUnpackerGivesEachLevel()
     {
       Exception nested;
@@ -163,8 +185,9 @@ namespace PrepMembershipSetup.Tests
     public void FailingPersistorIsTakenOutOfService()
     {
       var start = DateTime.Now.AddSeconds(-1);
-      // Logging errors reach the event log (here unwritable, so a .error file), not the File target.
-      var file = StartLogging(errorTarget: ConversationLogTarget.EventLog);
+      // Logging errors reach a .error file, not the File target; the UnitTesting error target writes it
+      // directly, where the event log's path stops after its per-process cap of entries.
+      var file = StartLogging(errorTarget: ConversationLogTarget.UnitTesting);
       File.Delete(file);
       Directory.CreateDirectory(file);
       ConversationLogger.LogUserAction(ConversationLogUserAction.Pause, "cannot be written");

@@ -187,6 +187,7 @@ namespace PrepMembershipSetup.Tests
       using (var dir = new TempFolder())
       {
         var meaning = WordDefinition.SetFirstExample("Hablo", "I speak", WordDefinition.SetDefinition("to speak; to talk", null));
+        meaning.PartOfSpeech = DictionaryResultType.Verb;
         var card = new Card { Text = "hablar" };
         card.WordMeanings.Add(meaning);
         Assert.Equal(2, card.GetDefinitionCountEstimate());
@@ -200,6 +201,7 @@ namespace PrepMembershipSetup.Tests
         DataHelpers.ProtoBufSave(dir.File("deck.dat"), deck);
         var backDeck = ShallowDeck.Open(dir.File("deck.dat"));
         Assert.Equal("to speak; to talk", backDeck.FindCardById(card.Id).GetDefinition());
+        Assert.Equal(DictionaryResultType.Verb, backDeck.FindCardById(card.Id).WordMeanings.Single().PartOfSpeech);
         Assert.Null(backDeck.FindCardById("none"));
 
         var items = new DefinitionItems();
@@ -309,6 +311,9 @@ namespace PrepMembershipSetup.Tests
         Assert.False(meta.InstancesDiffer(back));
         var copy = back.GetCopy();
         copy.City = "Lima";
+        Assert.True(back.InstancesDiffer(copy));
+        copy = back.GetCopy();
+        copy.PhoneNumber = "555 0100";
         Assert.True(back.InstancesDiffer(copy));
         Assert.Throws<ArgumentNullException>(() => meta.InstancesDiffer(null));
       }

@@ -315,6 +315,7 @@ namespace PrepMembershipSetup.Tests
       {
         SimulatedCaptureDevice.Level = 0.42f;
         var info = SpeechInfo.GetMicInfo();
+        Assert.True(info.MicExists);
         Assert.Equal(42, info.Volume);
         Assert.False(info.IsMuted);
         Assert.Null(info.Error);
@@ -369,6 +370,14 @@ namespace PrepMembershipSetup.Tests
       Assert.Contains(down.State, new[] { ServiceClient.ServiceClientState.ClientOrServerError, ServiceClient.ServiceClientState.NoInternet });
       Assert.StartsWith("Unable to", down.Message);
       Assert.Equal(ServiceClient.ServiceClientConnectivityLevel.None, await down.CanPingPOWSWebService());
+      var file = DataFile("unsaved.txt", "unsaved");
+      Assert.False(await down.SaveFlashcardsImportsToServer(new FlashcardsDataImportPackage { UserName = "ana" }));
+      Assert.False(await down.PutBinaryFileOnS3(file, "pic1", BinaryFileType.Image));
+      Assert.False(await down.PutVoiceCoachPeople(file, "1"));
+#pragma warning disable CS0612
+      Assert.False(await down.PutVoiceCoachPerson(file, "Ana", "coach1", "1"));
+#pragma warning restore CS0612
+      Assert.False(down.SaveTutorialToCloud("t1", "First steps", file));
 
       member.IsSimulatingHttpRequestError = true;
       Assert.False(await member.PutMiscellaneousData(DataFile("x.txt", "x"), "simulated"));

@@ -169,6 +169,7 @@ namespace IxriRel
         {
             var noun = new Noun()
             {
+                Gender = (NounGender)Enum.ToObject(typeof(NounGender), Int32.Parse(t.ModifierOne)),
                 Infinitive = t.Infinitive
             };
 

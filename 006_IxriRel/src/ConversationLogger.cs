@@ -172,7 +172,11 @@ namespace IxriRel
 				{
 					var rtConfig = ConversationLoggerRuntimeConfig.Open(ConversationLogConfig.DefaultLogPath);
 
-					if (rtConfig.LoggingLevel != ConversationLogLevel.None &&
+					if (!rtConfig.IsEnabled)
+					{
+						configMsg = "There was a Runtime Config file, but it was ignored because IsEnabled was set to False.";
+					}
+					else if (rtConfig.LoggingLevel != ConversationLogLevel.None &&
 						    rtConfig.LoggingTarget != ConversationLogTarget.None)
 					{
 						config.LogBaseFilename = rtConfig.LogBaseFileName;

@@ -582,10 +582,8 @@ namespace MembershipServicesClient
 		{
 			try
 			{
-				// PutObject reports failures through its return value and rarely throws, so true
-				// here only means no exception escaped.
 				bool result = await this.PutObject<FlashcardsDataImportPackage>(package, "api/flashcardsImports").ConfigureAwait(false);
-				return true;
+				return result;
 			}
 			catch (Exception ex)
 			{
@@ -652,9 +650,7 @@ namespace MembershipServicesClient
 		public async Task<bool> PutBinaryFileOnS3(string filespec, string key, BinaryFileType fileType)
 		{
 			var imageFile = MembershipHelpers.Base64EncodeFile(filespec);
-			// The upload result is ignored and true is always returned.
-			await this.PutObject<string>(imageFile, "api/binaryfile/"+key+"/"+GetBinaryFiletypeName(fileType)).ConfigureAwait(false);
-			return true;
+			return await this.PutObject<string>(imageFile, "api/binaryfile/"+key+"/"+GetBinaryFiletypeName(fileType)).ConfigureAwait(false);
 		}
 
 		public async Task<bool> GetBinaryFileFromS3(string filespec, string key, BinaryFileType fileType)
@@ -733,7 +729,7 @@ namespace MembershipServicesClient
 		{
 			var fdp = new VoiceCoachPackage { Id = "VoiceCoachPeopleObject", Name = "VoiceCoachPeople", SerializedData = MembershipHelpers.Base64EncodeFile(filespec), Version = version };
 			bool result = await this.PutObject<VoiceCoachPackage>(fdp, "api/voicecoach").ConfigureAwait(false);
-			return true;
+			return result;
 		}
 
 		[Obsolete]
@@ -741,7 +737,7 @@ namespace MembershipServicesClient
 		{
 			var fdp = new VoiceCoachPackage { Id = id, Name = name, SerializedData = MembershipHelpers.Base64EncodeFile(filespec), Version = version };
 			bool result = await this.PutObject<VoiceCoachPackage>(fdp, "api/voicecoach").ConfigureAwait(false);
-			return true;
+			return result;
 		}
 
 		public async Task<bool> PutMiscellaneousData(string filespec, string dataKey)
@@ -902,9 +898,8 @@ namespace MembershipServicesClient
 				package.SerializedData = MembershipHelpers.Base64EncodeFile(filespec);
 				package.SessionName = tutorialName;
 				package.SessionId = tutorialId;
-				// The PUT result is discarded, so true means only that no exception was thrown.
 				bool result = PutObjectSynchronous<TutorialSessionPackage>(package, "api/tutorial");
-				return true;
+				return result;
 			}
 			catch (Exception ex)
 			{
@@ -1487,9 +1482,7 @@ namespace MembershipServicesClient
 				// -Attempting to restore from backups
 				// -Hacking or attempting to cheat using a trial account on more than one machine
 			}
-			// This starts as true and nothing sets it to false, so when the internet is up a
-			// failed ping still counts as the service being alive.
-			bool webServiceIsAlive = true;
+			bool webServiceIsAlive = false;
 			bool internetIsUp = true;
 			if(MembershipHelpers.OfflineMode)
 				internetIsUp = false;

@@ -82,10 +82,7 @@ namespace MembershipServicesClient
         int count = eventCollection.Count;
         // Reading the default device still goes ahead after this, so IsMuted and Volume may be set
         // even when MicExists is false.
-        if (count == 0)
-        {
-          micInfo.MicExists = false;
-        }
+        micInfo.MicExists = count > 0;
         MMDevice defaultDevice = DevEnum.GetDefaultAudioEndpoint(EDataFlow.eCapture, ERole.eCommunications);
         if (defaultDevice != null)
         {

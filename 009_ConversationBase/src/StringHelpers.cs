@@ -196,8 +196,8 @@ namespace ConversationBase
 
         public static string RemoveAccents( string text )
         {
-            // Covers the same letters as the map except ü, which stays as it is.
-            return text.Replace( 'á', 'a' ).Replace( 'é', 'e' ).Replace( 'í', 'i' ).Replace( 'ó', 'o' ).Replace( 'ú', 'u' )
+            // Covers the same letters as the map.
+            return text.Replace( 'á', 'a' ).Replace( 'é', 'e' ).Replace( 'í', 'i' ).Replace( 'ó', 'o' ).Replace( 'ú', 'u' ).Replace( 'ü', 'u' )
                 .Replace( 'Á', 'A' ).Replace( 'É', 'E' ).Replace( 'Í', 'I' ).Replace( 'Ó', 'O' ).Replace( 'Ú', 'U' ).Replace( 'ñ', 'n' ).Replace( 'Ñ', 'N' );
         }
 

@@ -113,6 +113,7 @@ public class MemberMetaData : ICloneable
       if (this.UserId == anotherInstance.UserId &&
         this.MembershipName == anotherInstance.MembershipName &&
         this.PhoneCountry == anotherInstance.PhoneCountry &&
+        this.PhoneNumber == anotherInstance.PhoneNumber &&
         this.ImmersionProjectId == anotherInstance.ImmersionProjectId &&
         this.City == anotherInstance.City &&
         this.Country == anotherInstance.Country &&

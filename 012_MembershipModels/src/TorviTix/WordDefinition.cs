@@ -37,7 +37,7 @@ namespace TorviTix
         [ProtoMember(391)]
         public List<WordDefinition> Examples { get; set; }
 
-        [ProtoMember(392)]
+        [ProtoMember(392, IsRequired = true)]
         public DictionaryResultType PartOfSpeech { get; set; }
 
         [ProtoIgnore]
