@@ -373,8 +373,8 @@ namespace PrepMembershipSetup.Tests
       var file = DataFile("unsaved.txt", "unsaved");
       Assert.False(await down.SaveFlashcardsImportsToServer(new FlashcardsDataImportPackage { UserName = "ana" }));
       Assert.False(await down.PutBinaryFileOnS3(file, "pic1", BinaryFileType.Image));
-      Assert.False(await down.PutVoiceCoachPeople(file, "1"));
 #pragma warning disable CS0612
+      Assert.False(await down.PutVoiceCoachPeople(file, "1"));
       Assert.False(await down.PutVoiceCoachPerson(file, "Ana", "coach1", "1"));
 #pragma warning restore CS0612
       Assert.False(down.SaveTutorialToCloud("t1", "First steps", file));
