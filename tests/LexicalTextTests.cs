@@ -92,6 +92,13 @@ namespace PrepMembershipSetup.Tests
       const string line = "<A>[the]la casa tiene 3 perros";
       Assert.Equal(new[] { 8, 11, 16, 22, 24 }, TextParserHelpers.GetWordFormOffsets(line));
       Assert.Equal(new[] { 3, 11, 16, 22, 24 }, TextParserHelpers.GetWordFormWithMetaDataOffsets(line, validator));
+
+      // A stray closing bracket is passed over, and a word not found again stays without an offset.
+      Assert.Equal(new[] { 0, 5, 11 }, TextParserHelpers.GetWordFormOffsets("hola amigo.)"));
+      Assert.Equal(0, TextParserHelpers.GetWordFormOffsets("l'agua es")[0]);
+      // Unbalanced formatting does not reach the next call.
+      TextParserHelpers.ParseFormatting("((i)");
+      Assert.Equal(new[] { "b" }, TextParserHelpers.ParseFormatting("(b)"));
     }
 
     [Fact]
@@ -186,12 +193,13 @@ namespace PrepMembershipSetup.Tests
         Assert.True(editor.UpdateHeader("[c Conv7][i La casa~The big house][A Ana][B Beto][e]"));
         Assert.False(editor.UpdateHeader("[i Sin id][A Ana][e]"));
         Assert.True(editor.UpdateParagraph(0, 1, "<B>[yes]sí, señora."));
-        Assert.True(editor.UpdateParagraph(0, 2, "<A>adiós."));
+        Assert.True(editor.UpdateParagraph(0, 2, "<A>adiós, amigo."));
+        Assert.Equal("amigo", editor.Reader[10].Text);
         Assert.Throws<ApplicationException>(() => editor.ChangeGrammarSpan(0, 0, 2));
 
         var copy = folder.File("copy.txt");
         editor.WriteToFile(copy);
-        Assert.Contains("\r\n<A>adiós.\r\n[z]\r\n", File.ReadAllText(copy, Encoding.GetEncoding(1252)));
+        Assert.Contains("\r\n<A>adiós, amigo.\r\n[z]\r\n", File.ReadAllText(copy, Encoding.GetEncoding(1252)));
 
         editor.Save();
         var reader = new LexicalTextFileReader(new Uri(file), new TestingTextValidator());
@@ -279,7 +287,7 @@ namespace PrepMembershipSetup.Tests
       Assert.Equal("Past Subjunctive" + Environment.NewLine + "  yo hablara" + Environment.NewLine, past.ToString(VerbConjugation.GetPersons(true)));
       Assert.Equal("Past Progressive", new TenseConjugation { Tense = VerbTense.PastProgressive }.ToString());
       Assert.Equal("Commands", new TenseConjugation { Mood = VerbMood.Imperative }.ToString());
-      Assert.Equal(new[] { "yo hablara" }, past.GetInflections(VerbConjugation.GetPersons(false)));
+      Assert.Equal(new[] { "hablara" }, past.GetInflections(VerbConjugation.GetPersons(false)));
 
       Assert.Equal("Subjunctive Preterite", VerbConjugation.GetTenseString(past.Conjugations[0]));
       Assert.Equal("Command", VerbConjugation.GetTenseString(new VerbConjugation(VerbTense.Present, VerbMood.Imperative, VerbPerson.SecondPersonSingular, "habla")));

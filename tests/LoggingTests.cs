@@ -126,6 +126,22 @@ namespace PrepMembershipSetup.Tests
         Assert.False(ConversationLogger.SetConversationLoggingOverride(false));
       }
       Assert.False(ConversationLogger.ExistsRuntimeConfig());
+      // The file watcher has restarted the logger with the program's own settings.
+      Assert.Equal(ConversationLogLevel.UserAction, ConversationLogger.Config.LoggingLevel);
+    }
+
+    [Fact]
+    public void PlainTextLogIsReadWithA24HourHeaderAndRefreshed()
+    {
+      using (var folder = new TempFolder())
+      {
+        var file = folder.File("plain.log");
+        File.WriteAllLines(file, new[] { "PTF:1", "|Seconds elapsed since start: 2", "|Logged at 03/04/2015 14:05:09, App=x", "|at Somewhere()" });
+        var reader = new FileLogReader(file);
+        Assert.Equal(new DateTime(2015, 4, 3, 14, 5, 11), reader.Items.Single().TimeLogged);
+        reader.Refresh();
+        Assert.Single(reader.Items);
+      }
     }
 
     [Fact]

@@ -118,8 +118,9 @@ namespace PrepMembershipSetup
         private void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
             // ExceptionObject may not be an Exception, in which case null is passed and the
-            // generic message below is used.
-            ReportUnhandledException(e.ExceptionObject as Exception);
+            // generic message below is used. This may be raised on a worker thread, so the report
+            // (its windows and Shutdown) runs on the UI thread.
+            Dispatcher.Invoke(() => ReportUnhandledException(e.ExceptionObject as Exception));
         }
 
         private async void ReportUnhandledException(Exception ex)

@@ -497,8 +497,8 @@ namespace PrepMembershipSetup
             if (docWidth > 0)
             {
                 // For docWidth = 800, left = (800 - 400) / 2 = 200 on each side. If docWidth is
-                // under 400, left is negative.
-                double left = (docWidth - tableWidth) / 2;
+                // under 400, left is 0, as a block margin cannot be negative.
+                double left = Math.Max(0, (docWidth - tableWidth) / 2);
                 table.Margin = new Thickness(left, 15, left, 15);  //left and right makes it centered horizontally
             }
             else

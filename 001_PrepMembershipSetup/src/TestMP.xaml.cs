@@ -15,8 +15,8 @@ namespace PrepMembershipSetup
     public partial class TestMP : Window
     {
         /// <summary>
-        /// Stays null until a video file is found and opened; the Yes and No handlers call Stop on
-        /// it, so they rely on Window_Loaded having got that far.
+        /// Stays null until a video file is found and opened; the Yes and No handlers and closing
+        /// the window close it, so playback ends with the dialog.
         /// </summary>
         private MediaPlayer _player;
 
@@ -95,9 +95,9 @@ namespace PrepMembershipSetup
 
         private void ButtonYes_Click(object sender, RoutedEventArgs e)
         {
-            // Stopping before dropping the reference prevents playback continuing after the dialog
-            // closes.
-            _player.Stop();
+            // Closing before dropping the reference stops playback and releases the media when the
+            // dialog closes.
+            _player?.Close();
             _player = null;
 
             VideoIsWorking = true;
@@ -108,11 +108,18 @@ namespace PrepMembershipSetup
 
         private void ButtonNo_Click(object sender, RoutedEventArgs e)
         {
-            _player.Stop();
+            _player?.Close();
             _player = null;
 
             VideoIsWorking = false;
             DialogResult = true;
+        }
+
+        protected override void OnClosed(EventArgs e)
+        {
+            // The window's close button also ends playback.
+            _player?.Close();
+            base.OnClosed(e);
         }
     }
 }

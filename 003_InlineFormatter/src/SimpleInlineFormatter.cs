@@ -98,7 +98,7 @@ namespace InlineFormatter
                     // Flushes pending text before the bullet so the bullet lands in order; the
                     // bullet accumulator is then passed directly, since its Text stays empty and
                     // the list flush would skip it.
-                    newInlines = CreatePendingInline(accumulators, baseStyle);
+                    newInlines = CreatePendingInline(accumulators, baseStyle, hyperlinkMethod);
                     if (newInlines != null) { returnList.AddRange(newInlines); }
                     returnList.AddRange(CreatePendingInline(FindTextAccumulator(accumulators, InlineFormatType.BulletPoint), baseStyle));
                 }
@@ -419,6 +419,8 @@ namespace InlineFormatter
                 linkPrefixText += c;
             }
 
+            // An '@' without a complete link definition after it (an e-mail address) stays as text.
+            if (riddingLinkText || riddingLinkURL) { linkPrefixText += _startHyperlink + linkText + (riddingLinkURL ? "=" + linkUrl : string.Empty); }
             if (linkPrefixText.Length > 0) { returnInlines.Add(new Run { Text = linkPrefixText, Style = baseStyle }); }
             return returnInlines;
         }

@@ -87,7 +87,8 @@ namespace IxriRel
 
             if (type != BracketType.None)
             {
-                if (this.RegisteredBrackets.Contains(type))
+                // A stray closing bracket with nothing open is left alone.
+                if (this.RegisteredBrackets.Contains(type) && this._stack.Count > 0)
                 {
                     // In debug builds the assert checks that the closing kind matches the most
                     // recently opened kind.

@@ -146,6 +146,8 @@ namespace IxriRel
 					{
 						p = new TextParagraph(paragraphText, offset, _lexicalReader.Validator);
 						textSection.Paragraphs.Add(p);
+						// The section now ends with the new paragraph's last word.
+						textSection.WordEndingIndex = p.WordEndingIndex;
 						return true;
 					}
 					catch (Exception ex)

@@ -44,8 +44,9 @@ namespace IxriRel
         public const string IndexCardFunctionName = "F";
 
         /// <summary>
-        /// All parsers are built once and compiled; BracketChecker is shared static state, so its
-        /// open/closed tracking carries across calls and threads.
+        /// All parsers are built once and compiled; the BracketChecker built here only gives the
+        /// registered kinds to the checker that each call makes for itself, so no open/closed
+        /// state carries across calls or threads.
         /// </summary>
         static TextParserHelpers()
         {
@@ -536,6 +537,7 @@ namespace IxriRel
 
             int j = 0;
             int wordLength;
+            var bracketChecker = new BracketChecker(_bracketChecker.RegisteredBrackets);
             for (var i = 0; i < textPlus1.Length; i++) {
                 // Stops once every parsed word has been placed.
                 if (j == items.Count) {
@@ -544,7 +546,7 @@ namespace IxriRel
 
                 // Characters inside any brackets (translations, grammar, codes, speaker key) are
                 // skipped so a word inside a translation is not mistaken for the text word.
-                if (_bracketChecker.IsCharBracketed(textPlus1[i])) continue;
+                if (bracketChecker.IsCharBracketed(textPlus1[i])) continue;
 
                 wordLength = rawWordForms[j].Word.Length;
 
@@ -554,6 +556,8 @@ namespace IxriRel
                     j++;
                     continue;
                 }
+                // A word not found before the end of the text stays unassigned.
+                if (i + wordLength > textPlus1.Length) break;
                 // Compares the bare word, without prefix or suffix, at each position; the first
                 // match after the previous word wins.
                 var wordForm = textPlus1.Substring(i, wordLength);
@@ -635,18 +639,19 @@ namespace IxriRel
 
                 string tag = String.Empty;
 
-                // Relies on the shared BracketChecker's state as characters are fed in: an opening
+                // Relies on this call's BracketChecker's state as characters are fed in: an opening
                 // paren resets the tag, inner characters build it, and the closing paren emits it,
                 // e.g. "(i)(b)" gives "i" and "b".
+                var bracketChecker = new BracketChecker(_bracketChecker.RegisteredBrackets);
                 for (var i = 0; i < text.Length; i++) {
-                    if (_bracketChecker.IsCharBracketed(text[i])) {
-                        if (_bracketChecker.IsRegisteredBracketSymbol(text[i]) &&
-                            _bracketChecker.AreBracketsNowOpen(BracketChecker.BracketType.Parentheses))
+                    if (bracketChecker.IsCharBracketed(text[i])) {
+                        if (bracketChecker.IsRegisteredBracketSymbol(text[i]) &&
+                            bracketChecker.AreBracketsNowOpen(BracketChecker.BracketType.Parentheses))
                             tag = "";
-                        if (!_bracketChecker.IsRegisteredBracketSymbol(text[i]))
+                        if (!bracketChecker.IsRegisteredBracketSymbol(text[i]))
                             tag += text[i];
-                        if (_bracketChecker.IsRegisteredBracketSymbol(text[i]) &&
-                            !_bracketChecker.AreBracketsNowOpen(BracketChecker.BracketType.Parentheses))
+                        if (bracketChecker.IsRegisteredBracketSymbol(text[i]) &&
+                            !bracketChecker.AreBracketsNowOpen(BracketChecker.BracketType.Parentheses))
                             result.Add(tag);
                     }
                 }

@@ -35,7 +35,7 @@ namespace IxtaTo
                 var conjugation = Conjugations.Where(c => c.Person == verbPerson).FirstOrDefault();
                 if (conjugation != null)
                 {
-                    result.Add(conjugation.ToString());
+                    result.Add(conjugation.Conjugate);
                 }
             }
             return result;

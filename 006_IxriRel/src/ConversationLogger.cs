@@ -23,7 +23,9 @@ namespace IxriRel
 		public void RestartLogger()
 		{
 			_persistedConfigForRestaring = Config;
-			InitializeLogging(Config);
+			// Restarts from the settings the program gave, so that the runtime file, and only the
+			// file as it is now, changes them.
+			InitializeLogging(_givenConfig);
 		}
 		#endregion
 
@@ -59,10 +61,10 @@ namespace IxriRel
 		private ConversationLogger(ConversationLogConfig config)
 		{
 			string configMsg;
-			// When the runtime settings file exists and is valid, it overwrites fields of config
-			// in place. The returned object is that same config.
-			_config = ModifyConfigurationFromConfigFile(config, out configMsg);
-			_config = config;
+			// When the runtime settings file exists and is valid, it overwrites fields of a copy of
+			// config; config itself is kept for restarts.
+			_config = ModifyConfigurationFromConfigFile((ConversationLogConfig) config.Clone(), out configMsg);
+			_givenConfig = config;
 
 			_logSessionStart = DateTime.Now;
 			_log = new List<LogItem>();
@@ -381,7 +383,8 @@ namespace IxriRel
 		{
 			get
 			{
-				return Instance != null ? Instance.LogCount : 0;
+				var instance = Instance;
+				return instance != null ? instance.LogCount : 0;
 			}
 		}
 
@@ -875,6 +878,7 @@ namespace IxriRel
 		private static DateTime _logSessionStart;
 		private static LoggerState _loggerState;
 		private static ConversationLogConfig _persistedConfigForRestaring;
+		private ConversationLogConfig _givenConfig;
 
 		private static string _eventSourceName;
 		private const string _companyName = "DorreTor";

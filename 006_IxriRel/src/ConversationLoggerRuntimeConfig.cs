@@ -59,8 +59,8 @@ namespace IxriRel
             {
                 using (XmlWriter writer = XmlWriter.Create(sw, settings))
                 {
-                    // The instruction comments go through the XmlWriter, but the object is
-                    // serialized straight to the StreamWriter, so both end up in the same file.
+                    // The instruction comments and the object both go through the XmlWriter, so the
+                    // comments come first in the file.
                     writer.WriteComment("");
                     writer.WriteComment("");
                     writer.WriteComment("INSTRUCTIONS");
@@ -70,7 +70,7 @@ namespace IxriRel
                     
                     // The value names listed in the instruction comments must match the enum
                     // member names, because the serializer reads and writes members by name.
-                    serializer.Serialize(sw, this);
+                    serializer.Serialize(writer, this);
                 }
             }
         }

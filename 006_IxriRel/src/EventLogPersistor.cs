@@ -73,15 +73,16 @@ namespace IxriRel
                 }
                 _eventsLoggedCount += 1;
 
-                EventLog eventLog = new EventLog();
-                
                 if (_hasPermissionToWriteToEventLog)
                 {
-                    eventLog.Source = ConversationLogger.EventSourceName;
-                    eventLog.WriteEntry(message, EventLogEntryType.Error);
-                    // When the count reaches one below the cap, one notice entry is written
-                    // through a recursive call, which uses up one more slot.
-                    if(_eventsLoggedCount == _maxNumberOfEventLogEntriesPerSession -1)
+                    using (EventLog eventLog = new EventLog())
+                    {
+                        eventLog.Source = ConversationLogger.EventSourceName;
+                        eventLog.WriteEntry(message, EventLogEntryType.Error);
+                    }
+                    // When the count reaches the cap, one notice entry is written through a
+                    // recursive call, which uses the last slot.
+                    if(_eventsLoggedCount == _maxNumberOfEventLogEntriesPerSession)
                         WriteToEventLog("Max number of entries reached for this sessions.");
                 }
                 else

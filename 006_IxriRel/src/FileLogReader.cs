@@ -53,8 +53,8 @@ namespace IxriRel
         }
 
         /// <summary>
-        /// Refresh assumes the file only grows: it counts every non START/END line and adds only
-        /// those past the previous count, always parsing as log strings even for plain-text files.
+        /// Refresh assumes the file only grows: it counts every item as the constructor does and
+        /// adds only those past the previous count.
         /// </summary>
         public override void Refresh()
         {
@@ -210,13 +210,13 @@ namespace IxriRel
             if (timeAndPcName.Length > 1)
             {
                 string[] words = timeAndPcName[0].Replace("|Logged at ", string.Empty).Split(' ');
-                if (words.Length == 3) //expected array length always 3
+                if (words.Length >= 2) //a 24-hour clock writes no meridian
                 {
                     string ddmmyyyyDate = words[0];
                     ddmmyyyyDate = ChangeDateFromDMYToLocal(ddmmyyyyDate);
 
                     string time = words[1];
-                    string amImset = words[2];
+                    string amImset = words.Length > 2 ? words[2] : string.Empty;
                     DateTime startDate;
                     if (DateTime.TryParse(ddmmyyyyDate + " " + time + " " + amImset, out startDate))
                         return startDate;

@@ -139,7 +139,8 @@ namespace IxriRel
                     break;
             }
 
-            if(parsedToArray.Length != countToExpect)
+            // A logging error's count is unknown, so it is not checked.
+            if(countToExpect > 0 && parsedToArray.Length != countToExpect)
                 PersistLoggingException(new ApplicationException("Split of delimited Log String failed to return the correct number of items."), data);
 
             return parsedToArray.ToList();
