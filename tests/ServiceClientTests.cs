@@ -84,6 +84,7 @@ namespace PrepMembershipSetup.Tests
       Assert.Equal("support@vendor.example", metaData.CustomerServiceEmail);
 
       var spaces = client.RemoteSvcMgr;
+      spaces.RemoteSpaceHierarchy.Available = true;
       spaces.UpdateStatusFromPing(ServiceClient.ServiceClientConnectivityLevel.POWS);
       Assert.False(spaces.RemoteSpaceHierarchy.GetRemoteSpace(RemoteSpace.RemoteSpaceType.AmazonS3).Available);
       spaces.UpdateStatusFromPing(ServiceClient.ServiceClientConnectivityLevel.AWS);
@@ -364,12 +365,19 @@ namespace PrepMembershipSetup.Tests
       var anonymous = new ServiceClient(_service.Address);
       Assert.Null(await anonymous.GetData<string>("api/miscellaneous/settings"));
       Assert.Equal(ServiceClient.ServiceClientState.UnauthorizedUser, anonymous.State);
+      Assert.Null((await anonymous.GetConversationsCredentials()).Key);
 
       var down = new ServiceClient("http://127.0.0.1:1/", member.CurrentUser, "web-token", "secret");
       Assert.Null(await down.GetData<string>("api/miscellaneous/settings"));
       Assert.Contains(down.State, new[] { ServiceClient.ServiceClientState.ClientOrServerError, ServiceClient.ServiceClientState.NoInternet });
       Assert.StartsWith("Unable to", down.Message);
       Assert.Equal(ServiceClient.ServiceClientConnectivityLevel.None, await down.CanPingPOWSWebService());
+      if (!ServiceClient.IsInternetConnectivityAvailable)
+      {
+        var started = DateTime.UtcNow;
+        Assert.False(down.CheckInternetAvailable(2));
+        Assert.True(DateTime.UtcNow - started >= TimeSpan.FromSeconds(3));
+      }
       var file = DataFile("unsaved.txt", "unsaved");
       Assert.False(await down.SaveFlashcardsImportsToServer(new FlashcardsDataImportPackage { UserName = "ana" }));
       Assert.False(await down.PutBinaryFileOnS3(file, "pic1", BinaryFileType.Image));

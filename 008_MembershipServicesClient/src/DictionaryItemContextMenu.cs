@@ -99,12 +99,13 @@ namespace MembershipServicesClient
                 if (tag != null)
                 {
                     // Setting Text replaces the whole content, so any selection is dropped.
-                    textBox.Text = textBox.Text.Insert(textBox.CaretIndex, tag);
+                    int caret = textBox.CaretIndex;
+                    textBox.Text = textBox.Text.Insert(caret, tag);
                     if (textBox.Text.Length > 0)
                     {
-                        // Places the caret before the last character of the whole text, not after
-                        // the inserted tag; for "es: " inserted into "abc" at 0, length 7 gives 6.
-                        textBox.SelectionStart = textBox.Text.Length - 1;
+                        // Places the caret after the inserted tag; for "es: " inserted into "abc"
+                        // at 0, that is 4.
+                        textBox.SelectionStart = caret + tag.Length;
                     }
                 }
             }

@@ -97,8 +97,8 @@ namespace MembershipServicesClient
 
         /// <summary>
         /// The level is read as the furthest point reached, so only the spaces beyond it are marked
-        /// unavailable. Collins is never cleared by the POWS level. AWS sets Internet true, which
-        /// cascades true to the whole tree.
+        /// unavailable. Collins is never cleared by the POWS level. AWS sets Internet true and
+        /// cascades true to the whole tree, even when Internet was already true.
         /// </summary>
         public void UpdateStatusFromPing(ServiceClient.ServiceClientConnectivityLevel pingResult)
         {
@@ -126,6 +126,9 @@ namespace MembershipServicesClient
                     break;
                 case ServiceClient.ServiceClientConnectivityLevel.AWS:
                     this._remoteSpaces.GetRemoteSpace(RemoteSpace.RemoteSpaceType.Internet).Available = true;
+                    // Cascaded also when Internet was already true, so spaces an earlier ping
+                    // cleared come back.
+                    this._remoteSpaces.CascadeAvailabilityToDependents(true);
 
                     break;
                 default:
@@ -211,7 +214,7 @@ namespace MembershipServicesClient
         /// Writes the field directly, skipping the setter, so dependents raise no events and later
         /// equal assignments on them count as no change.
         /// </summary>
-        protected void CascadeAvailabilityToDependents(bool? value)
+        internal void CascadeAvailabilityToDependents(bool? value)
         {
             _available = value;
 

@@ -847,7 +847,8 @@ namespace MembershipServicesClient
 		public async Task<KeyValuePair<string, string>> GetConversationsCredentials()
 		{
 			var result = await GetData<string>("api/voices/conversations-credentials/2").ConfigureAwait(false);
-			// A null response throws on Split here, because this method has no null guard.
+			// A failed request gives an empty pair.
+			if (result == null) return new KeyValuePair<string, string>();
 			var items = result.Split(new string[] { "conversations-credentials" }, StringSplitOptions.RemoveEmptyEntries);
 			return new KeyValuePair<string, string>(items[0], items[1]);
 		}
@@ -1209,7 +1210,7 @@ namespace MembershipServicesClient
 		}
 		/// <summary>
 		/// PutObject differs from the other writers in one way: it refreshes an expired token and
-		/// resends. The StringContent is reused for the resend. A retry that succeeds still leaves
+		/// resends with a new StringContent, as the send disposes the first. A retry that succeeds still leaves
 		/// responseBodyAsText holding the body of the first, failed response.
 		/// </summary>
 		public async Task<bool> PutObject<T>(T obj, string route)
@@ -1237,7 +1238,7 @@ namespace MembershipServicesClient
 							SetHeaders(client);
 							// If the status was neither OK nor an expired token, execution falls
 							// through to the status checks below with the original response.
-							var task = Task.Run(() => client.PutAsync(_serviceAddress + route, content));
+							var task = Task.Run(() => client.PutAsync(_serviceAddress + route, new StringContent(objJson, Encoding.UTF8, "application/json")));
 							task.Wait();
 							response = task.Result;
 							if (!CheckResponseStatus(response.StatusCode, route))
@@ -1488,7 +1489,7 @@ namespace MembershipServicesClient
 				internetIsUp = false;
 			else
 			{
-				// Up to 15 DNS lookups run here with no real delay between them.
+				// Up to 15 DNS lookups run here, 3 s apart.
 				internetIsUp = CheckInternetAvailable(14); // Verify network connectivity
 				if (internetIsUp)
 				{
@@ -1897,10 +1898,9 @@ namespace MembershipServicesClient
 					return true;
 				}
 				i++;
-				// Task.Delay is neither awaited nor waited on, so no pause happens between
-				// attempts and the lookups run back to back.
+				// Waits 3 s between attempts.
 				if (i < numberOfAttempts)
-					Task.Delay(3000);
+					Task.Delay(3000).Wait();
 			}
 
 			if (!successfulConnect)

@@ -106,6 +106,7 @@ namespace MembershipServicesClient
         }
         if (! available)
         {
+          MembershipHelpers.OfflineMode = true;
           MessageBox.Show("Unable to connect to the Internet; you are now running in Offline Mode; some functionality may not be available.", "Unable to Connect to Internet", MessageBoxButton.OK, MessageBoxImage.Warning);  
         }
        
@@ -175,6 +176,8 @@ namespace MembershipServicesClient
         else
         {
           EnableUI(true);
+          Mouse.OverrideCursor = null;
+          SpPleaseWait.Visibility = Visibility.Hidden;
         }
       }
       catch (Exception ex)
