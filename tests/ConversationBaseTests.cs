@@ -55,6 +55,7 @@ namespace PrepMembershipSetup.Tests
       Assert.Equal(-1, StringHelpers.IndexOf("Niño", "el niño", FindOptions.MatchCase));
       Assert.Equal(3, StringHelpers.IndexOf("casa blanca", "la casa blanca", FindOptions.MatchWholeWord));
       Assert.Equal(-1, StringHelpers.IndexOf("cas", "la casa", FindOptions.MatchWholeWord));
+      Assert.Equal(-1, StringHelpers.IndexOf(" ", "la casa", FindOptions.MatchWholeWord));
       Assert.True(StringHelpers.InString("perro", "el perro come", StringComparison.Ordinal, false));
       Assert.True(StringHelpers.InString("arbol", "un árbol", StringComparison.Ordinal, true));
       Assert.False(StringHelpers.InString("per", "el perro", StringComparison.Ordinal, false));
@@ -165,6 +166,9 @@ namespace PrepMembershipSetup.Tests
       Assert.Equal("Past", EnumTypeConverter.GetDisplayName<VerbTense>(VerbTense.Preterite));
       Assert.Equal("Command", new EnumTypeConverter(typeof(VerbMood)).ConvertToString(VerbMood.Imperative));
       Assert.Equal("Reflexive pronoun", EnumTypeConverter.GetDisplayName<PronounType>(PronounType.Reflexive));
+      // A flags combination has no field of its own.
+      Assert.Equal("ReadOnly, Hidden", new EnumTypeConverter(typeof(FileAttributes)).ConvertToString(FileAttributes.ReadOnly | FileAttributes.Hidden));
+      Assert.Equal("ReadOnly, Hidden", EnumTypeConverter.GetDisplayName<FileAttributes>(FileAttributes.ReadOnly | FileAttributes.Hidden));
     }
 
     private class RecordingHandler : BaseSourceFileHandler
@@ -202,6 +206,11 @@ namespace PrepMembershipSetup.Tests
         var missing = new FileSaveWrapper(() => saves++, FileSaveWrapper.FileCheckMode.CheckOnce, dir.File("none.txt"), handler);
         missing.Save();
         Assert.Equal(1, handler.Missing);
+        // Restored, but read-only.
+        File.WriteAllText(dir.File("none.txt"), "y");
+        File.SetAttributes(dir.File("none.txt"), FileAttributes.ReadOnly);
+        missing.Save();
+        Assert.Equal(2, handler.NotEditable);
 
         FileSaveWrapper.UseReadOnlyMode = true;
         try

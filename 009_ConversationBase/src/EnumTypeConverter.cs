@@ -61,27 +61,27 @@ namespace ConversationBase
     protected virtual string GetDisplayName(object enumValue)
     {
       // Flag combinations and unnamed values have no matching field, so GetField returns null
-      // here.
+      // here, and the value's own text is the name.
       var displayAttribute = this.EnumType.GetField(enumValue.ToString())
-              .GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
+              ?.GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
       if (displayAttribute != null)
       {
         return displayAttribute.DisplayName;
       }
 
-      return Enum.GetName(this.EnumType, enumValue);
+      return Enum.GetName(this.EnumType, enumValue) ?? enumValue.ToString();
     }
 
     public static string GetDisplayName<T>(object enumValue)
     {
       var displayAttribute = typeof(T).GetField(enumValue.ToString())
-        .GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
+        ?.GetCustomAttributes(typeof(EnumDisplayNameAttribute), false).FirstOrDefault() as EnumDisplayNameAttribute;
       if (displayAttribute != null)
       {
         return displayAttribute.DisplayName;
       }
 
-      return Enum.GetName(typeof(T), enumValue);
+      return Enum.GetName(typeof(T), enumValue) ?? enumValue.ToString();
     }
   }
 }

@@ -123,8 +123,7 @@ namespace ConversationBase
       string msg;
       CheckReadOnlyMode(out msg);
 
-      // FileExists is only ever set back to true by the constructor, so a file once seen missing
-      // keeps taking this path.
+      // CheckReadOnlyMode has just set FileExists from the disk.
       if (!FileExists)
       {
         SourceHandler.HandleFileMissing();
@@ -156,9 +155,9 @@ namespace ConversationBase
       bool isReadOnly = false;
 
       // check for existence first
-      if (!File.Exists(Filespec))
+      FileExists = File.Exists(Filespec);
+      if (!FileExists)
       {
-        FileExists = false;
         foundReadOnly = Environment.NewLine + Filespec;
         // A missing file counts as read-only so Save goes to HandleReadOnly instead of writing.
         isReadOnly = true; // exhaust out

@@ -11,7 +11,7 @@ namespace ConversationBase {
         /// </summary>
         public FontData() {
             // These defaults apply until a caller sets the properties.
-            Family = new FontFamily("Ariel");
+            Family = new FontFamily("Arial");
             Size = 10d;
             Weight = FontWeights.Normal;
             FontStyles = System.Windows.FontStyles.Normal;

@@ -79,7 +79,8 @@ namespace ConversationBase {
                 if (gesture != null) {
                     // Modifiers must match exactly, so Ctrl+Shift+S triggers AudioPlaySlower and
                     // not AudioStop (Ctrl+S).
-                    if (e.Key == gesture.Key && e.KeyboardDevice.Modifiers == gesture.Modifiers) {
+                    // With Alt held WPF reports Key.System and the real key in SystemKey.
+                    if ((e.Key == Key.System ? e.SystemKey : e.Key) == gesture.Key && e.KeyboardDevice.Modifiers == gesture.Modifiers) {
                         return action;
                     }
                 }

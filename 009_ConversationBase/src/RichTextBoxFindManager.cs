@@ -97,8 +97,9 @@ namespace ConversationBase
             if( found != null )
             {
                 // Setting Text replaces the matched content; the returned range then covers the
-                // replacement text.
+                // replacement text, and the search goes on after it.
                 found.Text = replacement;
+                _currentPosition = found.End;
             }
             return found;
         }
@@ -340,7 +341,8 @@ namespace ConversationBase
 
         private static bool IsRevealed( Inline inline )
         {
-            if( inline is Span )
+            // A Span without a word-form run is judged by its own text effects.
+            if( inline is Span && ConversationInlineHelpers.ExtractWordFormRunFromSpan( inline as Span ) != null )
                 return IsRevealed( ConversationInlineHelpers.ExtractWordFormRunFromSpan( inline as Span ) );
 
             // Treated as revealed when there is no text effect, or when the first effect covers

@@ -89,7 +89,7 @@ namespace ConversationBase
 
         internal static bool IsCurrentOSContains( string name )
         {
-            RegistryKey windowsNTWgKey = Registry.LocalMachine.OpenSubKey( @"SOFTWARE\Microsoft\Windows NT\CurrentVersion" );
+            using( RegistryKey windowsNTWgKey = Registry.LocalMachine.OpenSubKey( @"SOFTWARE\Microsoft\Windows NT\CurrentVersion" ) )
             if(windowsNTWgKey != null)
             {
                 var productName = ( string ) windowsNTWgKey.GetValue( "ProductName" );

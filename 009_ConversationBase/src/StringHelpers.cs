@@ -139,10 +139,12 @@ namespace ConversationBase
             {
                 // What we're doing here is finding each word in lookInString and comparing it to the words in lookForString passed in.
                 List<string> matchedWords = new List<string>();
-                // An empty search phrase leaves this array empty, which makes the indexing below
-                // fail.
+                // An empty search phrase leaves this array empty, and is found nowhere.
                 string[] searchWords = lookForString.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
+                if( searchWords.Length == 0 )
+                    return -1;
                 int phraseMatchedIndex = -1;
+                Match phraseStart = null;
 
                 for( Match matchWord = _wholeWordFinder.Match( lookInString ); matchWord.Success; matchWord = matchWord.NextMatch() )
                 {
@@ -154,6 +156,7 @@ namespace ConversationBase
                         {
                             // We found the first matched word!!
                             phraseMatchedIndex = matchWord.Index;
+                            phraseStart = matchWord;
                         }
                         if( matchedWords.Count == searchWords.Length )
                         {
@@ -163,14 +166,22 @@ namespace ConversationBase
                         continue;
                     }
                     // On a mismatch the partial match is dropped, but the current word may restart
-                    // the phrase.
+                    // the phrase; after two or more matched words the search goes back to the word
+                    // after the phrase's first word.
+                    bool rewind = matchedWords.Count > 1;
                     phraseMatchedIndex = -1;
                     matchedWords.Clear();
+                    if( rewind )
+                    {
+                        matchWord = phraseStart;
+                        continue;
+                    }
                     if( searchWords[ 0 ].Equals( wordFound, comparison ) )
                     {
                         // This word may start the phrase again.
                         matchedWords.Add( wordFound );
                         phraseMatchedIndex = matchWord.Index;
+                        phraseStart = matchWord;
                     }
                 }
 

@@ -66,6 +66,9 @@ namespace ConversationBase
                     previousCharIsBoundary = false;
                 }
             }
+            // A trailing run of boundaries, such as final punctuation, separates nothing.
+            if (previousCharIsBoundary)
+                wordCount--;
             // Separators plus one gives words, for example "uno dos tres" has 2 separators and
             // returns 3. An empty or all-boundary match still returns 1.
             return wordCount + 1;

@@ -181,10 +181,10 @@ namespace ConversationBase
                 {
                     if (useOriginAsLowerLeft)
                     {
-                        if (secondRectangleTest.Top < 1)
+                        if (secondRectangleTest.Top < desktopContainingWindowPoint.Top + 1)
                             dialogOrigin.Offset(0, secondRectangleTest.Height + 30);
                     }
-                    else if (secondRectangleTest.Top + secondRectangleTest.Height > desktopContainingWindowPoint.Height + 1)
+                    else if (secondRectangleTest.Top + secondRectangleTest.Height > desktopContainingWindowPoint.Bottom + 1)
                     {
                         dialogOrigin.Offset(0, -(secondRectangleTest.Height + 30));
                     }
@@ -194,7 +194,7 @@ namespace ConversationBase
                 // just enough to bring it fully into view.
                 if (firstRectangleBackup.Width + 1 < windowSize.Width)  // We need a one pixel adjustment due to int casting
                 {
-                    if (secondRectangleTest.Left + secondRectangleTest.Width > desktopContainingWindowPoint.Width + 1)
+                    if (secondRectangleTest.Left + secondRectangleTest.Width > desktopContainingWindowPoint.Right + 1)
                         dialogOrigin.Offset(-(secondRectangleTest.Width - firstRectangleBackup.Width), 0);
                     else
                         dialogOrigin.Offset((secondRectangleTest.Width - firstRectangleBackup.Width), 0);

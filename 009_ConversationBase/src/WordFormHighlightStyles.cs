@@ -156,7 +156,7 @@ namespace ConversationBase
                         setter = new Setter
                         {
                             Property = TextElement.ForegroundProperty,
-                            Value = WpfUIHelpers.GetFrozenBrush(Colors.Chocolate)
+                            Value = WpfUIHelpers.GetFrozenBrush(ForegroundColor)
                         };
                         style.Setters.Add(setter);
                         setter = new Setter
@@ -170,7 +170,7 @@ namespace ConversationBase
                         setter = new Setter
                                      {
                                          Property = TextElement.ForegroundProperty,
-                                         Value = WpfUIHelpers.GetFrozenBrush(Colors.Chocolate)
+                                         Value = WpfUIHelpers.GetFrozenBrush(ForegroundColor)
                                      };
                         style.Setters.Add(setter);
                         break;

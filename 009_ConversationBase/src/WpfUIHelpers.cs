@@ -31,9 +31,9 @@ namespace ConversationBase
         public static void EncourageUiToUpdate(DispatcherPriority priority)
         {
             var frame = new DispatcherFrame();
-            // The priority parameter is ignored and Render is always used. PushFrame runs a nested
-            // message loop until every queued work item at Render priority or higher has run.
-            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Render,
+            // PushFrame runs a nested message loop until every queued work item at the given
+            // priority or higher has run.
+            Dispatcher.CurrentDispatcher.BeginInvoke(priority,
                                                      new DispatcherOperationCallback(delegate(object parameter)
                                                      {
                                                          frame.Continue = false;

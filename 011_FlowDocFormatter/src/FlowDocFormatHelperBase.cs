@@ -369,9 +369,9 @@ namespace FlowDocFormatter
 		private static List<Inline> GetSubsetOfInlines(int start, int count, List<Inline> inlines)
 		{
 			var subsetOfInlines = new List<Inline>();
-			// This copies at most count inlines starting at start. A count of zero or less still
-			// adds the first inline before the check, because the check runs only after an add.
-			for (var i = start; i < inlines.Count; i++)
+			// This copies at most count inlines starting at start; a count of zero or less copies
+			// none.
+			for (var i = start; i < inlines.Count && count > 0; i++)
 			{
 				subsetOfInlines.Add(inlines[i]);
 				if (subsetOfInlines.Count == count)
