@@ -70,6 +70,18 @@ namespace PrepMembershipSetup.Tests
         Assert.Contains("Block Size", message);
         Assert.Contains("changes have been made", message);
         Assert.Null(local.MergeableItemDeserializer("not base64"));
+        // The earlier copy never replaces newer planner data.
+        local.PlannerData = "{newer plan}";
+        local.Merge(local.MergeableItemDeserializer(serialized), out message);
+        Assert.Equal("{newer plan}", local.PlannerData);
+
+        // An unreadable local file (moved aside as it is read) gives null.
+        foreach (var open in new Func<string, IMergeableItem>[] { new ImmersionProject().MergeableItemFileDeserializer,
+          new DialogExchangeUserResults().MergeableItemFileDeserializer, new ApolinarCustomData().MergeableItemFileDeserializer })
+        {
+          File.WriteAllText(dir.File("corrupt.dat"), "not protobuf");
+          Assert.Null(open(dir.File("corrupt.dat")));
+        }
       }
     }
 
@@ -100,6 +112,11 @@ namespace PrepMembershipSetup.Tests
         var secondBlock = project.GetEntriesForBlock(1);
         Assert.Equal(8, secondBlock.CalcCummulativePauseDays(out var pauses));
         Assert.Single(pauses);
+        // Both entries of the first block count, though it starts at nine.
+        Assert.Equal(80 / 60.0, project.GetBlockRatePerWeek(0, 0, 1), 3);
+        var farAhead = new ImmersionBlock();
+        farAhead.Entries.Add(Entry(DateTime.Now.AddYears(11), 30, ImmersionActivity.Audio));
+        Assert.Equal(TimeSpan.Zero, farAhead.GetCalendarTime());
 
         project.Save(dir.File("p.ip"));
         var back = ImmersionProject.Open(dir.File("p.ip"));
@@ -195,6 +212,7 @@ namespace PrepMembershipSetup.Tests
         Assert.Equal("I speak", card.GetFirstExample(getTranslation: true));
         Assert.True(card.HasExamples());
         Assert.Equal(new[] { "Hablo", "I speak" }, WordDefinition.GetFirstExample(meaning));
+        Assert.Equal("to speak; to talk", WordDefinition.GetDefinition(meaning));
 
         var deck = new ShallowDeck();
         deck.Cards.Add(card);
@@ -203,6 +221,10 @@ namespace PrepMembershipSetup.Tests
         Assert.Equal("to speak; to talk", backDeck.FindCardById(card.Id).GetDefinition());
         Assert.Equal(DictionaryResultType.Verb, backDeck.FindCardById(card.Id).WordMeanings.Single().PartOfSpeech);
         Assert.Null(backDeck.FindCardById("none"));
+        Assert.Empty(new ShallowDeck().GetCardsForPuzzleApp(3));
+        // An empty deck draws in one call out of three.
+        for (var i = 0; i < 30; i++)
+          Assert.Empty(new ShallowDeck().GetPhraseCardsForPuzzleApp(2));
 
         var items = new DefinitionItems();
         items.Items.Add(new DefinitionItem("hablar", "Hablo"));
@@ -247,6 +269,10 @@ namespace PrepMembershipSetup.Tests
         var items = new DialogExchangeItemsCollection();
         var falseItem = exchange.ExtractFalseResponseItem();
         Assert.True(items.CanAddItem(falseItem, out _));
+        var heard = 0;
+        falseItem.PropertyChanged += (sender, args) => heard++;
+        falseItem.Copy().Response = "Fatal";
+        Assert.Equal(0, heard);
 
         var results = new DialogExchangeUserResults();
         results.Counts.Add(new DialogExchangeCount { ExchangeId = exchange.Id, Count = 3 });

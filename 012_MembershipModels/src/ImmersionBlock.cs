@@ -99,14 +99,14 @@ namespace MembershipModels
 
 
         /// <summary>
-        /// When latest is non-null, earliest is assumed to be non-null too. An entry with an end
-        /// after 2000 but a start in or before 2000 would leave earliest null.
+        /// An entry with an end after 2000 but a start in or before 2000 leaves earliest null, and
+        /// then, as with no entries, the time is zero.
         /// </summary>
         public TimeSpan GetCalendarTime()
         {
             var earliest = GetEarliestBlockEntry();
             var latest = GetLatestBlockEntry();
-            if (latest == null)
+            if (latest == null || earliest == null)
                 return default(TimeSpan);
 
             return latest.GetDateRange.End - earliest.GetDateRange.Start;

@@ -293,9 +293,8 @@ namespace MembershipModels
             var totalMinutes = 0d;
             foreach (var entry in Entries)
             {
-                // The bounds compare full DateTimes against entry dates at midnight, so an entry
-                // on the start day but before the start time is excluded.
-                if (start <= entry.GetDateRange.Start.Date)
+                // The start bound compares dates, so every entry on the start day counts.
+                if (start.Date <= entry.GetDateRange.Start.Date)
                 {
                     if (end >= entry.GetDateRange.End.Date)
                     {
@@ -873,8 +872,9 @@ namespace MembershipModels
                         Environment.NewLine + Environment.NewLine;
                 }
 
-                // Any difference lets the other copy's PlannerData win, even when it is empty.
-                if (!string.Equals(other.PlannerData, this.PlannerData))
+                // The earlier copy's PlannerData is taken only when this one has none, so it never
+                // replaces newer planner data.
+                if (string.IsNullOrEmpty(this.PlannerData) && !string.IsNullOrEmpty(other.PlannerData))
                 {
                     this.PlannerData = other.PlannerData;
                     changesMade = true;
@@ -888,7 +888,7 @@ namespace MembershipModels
 
         public IMergeableItem MergeableItemDeserializer(string serializedData)
         {
-            // A temp file is created each time and not deleted here. A decode failure returns
+            // A temp file is created each time and deleted afterwards. A decode failure returns
             // null.
             var basefilespec = Path.GetTempFileName();
             ImmersionProject ip = null;
@@ -898,6 +898,7 @@ namespace MembershipModels
                 ip = ImmersionProject.Open(basefilespec);
             }
             catch (Exception) { }
+            finally { File.Delete(basefilespec); }
             
             return ip;
         }
@@ -907,9 +908,9 @@ namespace MembershipModels
             ImmersionProject ip;
             if (File.Exists(filespec))
             {
-                // Open returns null on failure, so this line can throw NullReferenceException.
+                // Open returns null for an unreadable file, and so does this.
                 ip = ImmersionProject.Open(filespec);
-                ip.Filespec = filespec;  //NotE: We don't save this since it doesn't propagate from cloud backup
+                if (ip != null) ip.Filespec = filespec;  //NotE: We don't save this since it doesn't propagate from cloud backup
             }
             else
             {

@@ -130,9 +130,9 @@ namespace BrivaTro
             if (phraseCount > count) phraseCount = count;
 
             // Stops after 91 draws so a deck with too few cards that have examples cannot loop
-            // forever. An empty deck makes Next(0, 0) return 0, and indexing Cards[0] then throws.
+            // forever. An empty deck gives an empty result.
             var safetyCounter = 0;
-            while (result.Count < phraseCount)
+            while (result.Count < phraseCount && Cards.Count > 0)
             {
                 var index = rnd.Next(0, Cards.Count);
                 var card = Cards[index];
@@ -146,7 +146,7 @@ namespace BrivaTro
 
         /// <summary>
         /// Loads up to count + 10 distinct cards that have examples, picked at random and limited
-        /// to 91 draws. includePreviousSessions and randomSelection do not change the result.
+        /// to 91 draws; none from an empty deck. includePreviousSessions and randomSelection do not change the result.
         /// </summary>
         public List<Card> GetCardsForPuzzleApp(int count, bool includePreviousSessions = false, bool randomSelection = false)
         {
@@ -155,7 +155,7 @@ namespace BrivaTro
             var loadCount = count + 10;            
             var safetyCounter = 0;
 
-            while (result.Count < loadCount)
+            while (result.Count < loadCount && Cards.Count > 0)
             {
                 var index = rnd.Next(0, Cards.Count);
                 var card = Cards[index];

@@ -370,6 +370,10 @@ namespace MembershipModels.CreativeJournal
       catch (Exception)
       {
       }
+      finally
+      {
+        File.Delete(temp);
+      }
 
       return cj;
     }
@@ -383,8 +387,9 @@ namespace MembershipModels.CreativeJournal
       CreativeJournalDialog cj;
       if (File.Exists(filespec))
       {
+        // An unreadable file gives null.
         cj = CreativeJournalDialog.Open(filespec);
-        cj.Filespec = filespec;
+        if (cj != null) cj.Filespec = filespec;
       }
       else
       {

@@ -148,8 +148,8 @@ namespace MembershipModels.Flashcards
     }
 
     /// <summary>
-    /// When there is existing text it is replaced by string replacement over the whole id, so every
-    /// occurrence is swapped. ParseId runs before Id is assigned, so a malformed result throws and
+    /// When there is existing text its last occurrence, the trailing definition text, is replaced.
+    /// ParseId runs before Id is assigned, so a malformed result throws and
     /// leaves Id unchanged.
     /// </summary>
     public void UpdateDefinitionText(string newDefinitionText)
@@ -161,7 +161,8 @@ namespace MembershipModels.Flashcards
       }
       else
       {
-        newId = this.Id.Replace(this.DefinitionText, newDefinitionText);
+        int at = this.Id.LastIndexOf(this.DefinitionText);
+        newId = this.Id.Substring(0, at) + newDefinitionText + this.Id.Substring(at + this.DefinitionText.Length);
       }
 
       this.ParseId(newId);
@@ -331,7 +332,7 @@ namespace MembershipModels.Flashcards
     public int ExampleValue { get; set; }
 
     /// <summary>
-    /// The index checks below throw ArgumentOutOfRangeException for ids shorter than 14 characters,
+    /// The index checks below throw ArgumentOutOfRangeException for ids shorter than 12 characters,
     /// before any format message.
     /// </summary>
     private void ParseId(string id)
@@ -354,7 +355,7 @@ namespace MembershipModels.Flashcards
       int textStart = 0;
 
       // 11 in original db
-      if (id.Substring(13, 1).Equals(_prefixClose))
+      if (id.Length > 13 && id.Substring(13, 1).Equals(_prefixClose))
       {
         entityStart = 2;
         entityEnd = 11;

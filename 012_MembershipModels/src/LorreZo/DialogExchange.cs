@@ -227,6 +227,8 @@ namespace MembershipModels.LorreZo
         public object Clone()
         {
             DialogExchange obj = (DialogExchange)this.MemberwiseClone();
+            // The clone starts without the original's listeners.
+            obj.PropertyChanged = null;
             obj.Configuration = this.Configuration.Copy();  // Deep Copy
             // The "Cloned:" prefix makes CanAddExchange reject the clone.
             obj.Id = "Cloned:" + obj.Id;

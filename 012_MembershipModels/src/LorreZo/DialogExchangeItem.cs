@@ -131,6 +131,8 @@ namespace MembershipModels.LorreZo
         public object Clone()
         {
             DialogExchangeItem obj = (DialogExchangeItem)MemberwiseClone();
+            // The clone starts without the original's listeners.
+            obj.PropertyChanged = null;
             obj.Configuration = Configuration.Copy();  // Deep Copy
             obj.Id = "Cloned:" + obj.Id;
             return obj;

@@ -125,7 +125,7 @@ namespace MembershipModels.LorreZo
 
         /// <summary>
         /// Decodes Base64 into a temp file and reads it back. Any failure gives null, and the temp
-        /// file is not deleted.
+        /// file is deleted.
         /// </summary>
         public IMergeableItem MergeableItemDeserializer(string serializedData)
         {
@@ -139,12 +139,16 @@ namespace MembershipModels.LorreZo
             catch (Exception)
             {
             }
+            finally
+            {
+                File.Delete(tempFile);
+            }
             return results;
         }
 
         /// <summary>
         /// Creates and saves a new results file when none exists. If the file exists but fails to
-        /// parse, Open returns null and setting Filespec throws.
+        /// parse, Open returns null and so does this.
         /// </summary>
         public IMergeableItem MergeableItemFileDeserializer(string filespec)
         {
@@ -152,7 +156,7 @@ namespace MembershipModels.LorreZo
             if (File.Exists(filespec))
             {
                 results = Open(filespec);
-                results.Filespec = filespec;
+                if (results != null) results.Filespec = filespec;
             }
             else
             {

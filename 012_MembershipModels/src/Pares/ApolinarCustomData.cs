@@ -161,6 +161,10 @@ namespace MembershipModels.Pares
 			catch (Exception ex)
 			{
 			}
+			finally
+			{
+				File.Delete(temporaryLocalFile);
+			}
 
 			return result;
 		}
@@ -173,8 +177,9 @@ namespace MembershipModels.Pares
 			// it exists on the next call.
 			if (File.Exists(filespec))
 			{
+				// An unreadable file gives null.
 				result = ApolinarCustomData.Open(filespec);
-				result.Filespec = filespec;
+				if (result != null) result.Filespec = filespec;
 			}
 			else
 			{

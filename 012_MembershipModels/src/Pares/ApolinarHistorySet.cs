@@ -33,14 +33,13 @@ namespace MembershipModels.Pares
 		public Boolean HasViewedIntro { get; set; }
 
 		/// <summary>
-		/// Compares the id as given, but AddCardView stores ids in lower case, so a mixed-case id
-		/// is not found.
+		/// Compares the id in lower case, as AddCardView stores it.
 		/// </summary>
 		public Boolean Contains(String phraseId)
 		{
 			foreach (ApolinarCardHistory ch in CardsViewed)
 			{
-				if (ch.PhraseId.Equals(phraseId))
+				if (ch.PhraseId.Equals(phraseId.ToLower()))
 				{
 					return true;
 				}

@@ -193,11 +193,11 @@ namespace TorviTix
         }
 
         /// <summary>
-        /// Returns Meaning only for example entries and an empty string for ordinary definitions.
+        /// Returns Meaning only for ordinary definitions and an empty string for example entries.
         /// </summary>
         public static string GetDefinition(WordDefinition wd)
         {
-            if (wd != null && wd.IsExample) return wd.Meaning;
+            if (wd != null && !wd.IsExample) return wd.Meaning;
             return string.Empty;
         }
 
