@@ -124,9 +124,9 @@ namespace MessageWindow
             }
             catch (Exception)
             {
-                // If the session or environment header cannot be built, the report falls back to a
-                // reduced text.
-                return _exception == null ? "Missing some error information: " : ErrorMessage.Text + Environment.NewLine + ErrorDetail.Text;
+                // If the session or environment header cannot be built, the report falls back to the
+                // text shown in the window.
+                return (_exception == null ? "Missing some error information: " : string.Empty) + ErrorMessage.Text + Environment.NewLine + ErrorDetail.Text;
             }
         }
 

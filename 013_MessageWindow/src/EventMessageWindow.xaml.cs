@@ -49,9 +49,10 @@ namespace MessageWindow
             _parentPopup.StaysOpen = false;
             _parentPopup.HorizontalOffset = offset.X;
             _parentPopup.VerticalOffset = offset.Y;
-            // Width is the label's measured width plus the rectangle's left and right margins,
-            // e.g. 120 + 4 + 4 = 128.
-            Width = Message.ActualWidth + BackgroundRectangle.Margin.Left + BackgroundRectangle.Margin.Right;
+            // Width is the label's width, measured now for the new text, plus the rectangle's left
+            // and right margins, e.g. 120 + 4 + 4 = 128.
+            Message.Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
+            Width = Message.DesiredSize.Width - Message.Margin.Left - Message.Margin.Right + BackgroundRectangle.Margin.Left + BackgroundRectangle.Margin.Right;
 
             //Hide the message in the specified amount of time
             _closeTimer = new DispatcherTimer {Interval = duration.TimeSpan};
@@ -69,7 +70,8 @@ namespace MessageWindow
                 {
                     var story = (Storyboard)FindResource("FadeAway");
                     // The storyboard comes from the control's resources and is looked up on each
-                    // tick, and this handler is added again on every fade.
+                    // tick; the handler is taken off first so it is added only once.
+                    story.Completed -= story_Completed;
                     story.Completed += story_Completed;
                     BeginStoryboard(story);
                 }));
@@ -77,6 +79,8 @@ namespace MessageWindow
 
         private void story_Completed(object sender, EventArgs e)
         {
+            // A running timer belongs to a message shown since this fade began; it stays.
+            if (_closeTimer.IsEnabled) return;
             // FillBehavior="Stop" in the XAML puts Opacity back to 1 when the fade ends, so the
             // control is hidden here to keep it from reappearing.
             Dispatcher.Invoke(DispatcherPriority.Normal, new VoidDelegate(Hide));

@@ -175,11 +175,12 @@ namespace MessageWindow
                 var opacityAnim = new DoubleAnimation(1, 0, duration);
                 opacityAnim.Completed += (sender, d) =>
                 {
+                    parent.IsOpen = false;
                     RaiseMessageHasFadedEvent();
                 };
                 // The fade goes from opacity 1 to 0 over the whole duration, so the message starts
-                // fading at once instead of holding. The popup itself is animated, and nothing
-                // here sets IsOpen back to false once the fade completes.
+                // fading at once instead of holding. The popup itself is animated, and it is closed
+                // once the fade completes.
                 parent.BeginAnimation(OpacityProperty, opacityAnim);
             }
             catch (Exception ex)

@@ -104,9 +104,9 @@ namespace MessageWindow
         private static void ForceUIToUpdate()
         {
             var frame = new DispatcherFrame();
-            // A dispatcher frame is pushed with a Send-priority callback that ends it, so queued
-            // rendering and layout work runs before this method returns.
-            Dispatcher.CurrentDispatcher.Invoke(DispatcherPriority.Send, new DispatcherOperationCallback(delegate
+            // A dispatcher frame is pushed with a queued Background-priority callback that ends it,
+            // so queued rendering and layout work runs before this method returns.
+            Dispatcher.CurrentDispatcher.BeginInvoke(DispatcherPriority.Background, new DispatcherOperationCallback(delegate
             {
                 frame.Continue = false;
                 return null;
@@ -129,7 +129,9 @@ namespace MessageWindow
         /// </summary>
         public static void Terminate()
         {
-            if (_instance != null) _instance.Close();            
+            // A closed window cannot be shown again, so the next message makes a new one.
+            if (_instance != null) _instance.Close();
+            _instance = null;
         }        
         
         // Loop through all the windows known and return the topmost one that's visible        
