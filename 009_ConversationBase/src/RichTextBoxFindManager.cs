@@ -342,8 +342,9 @@ namespace ConversationBase
         private static bool IsRevealed( Inline inline )
         {
             // A Span without a word-form run is judged by its own text effects.
-            if( inline is Span && ConversationInlineHelpers.ExtractWordFormRunFromSpan( inline as Span ) != null )
-                return IsRevealed( ConversationInlineHelpers.ExtractWordFormRunFromSpan( inline as Span ) );
+            Run wordFormRun = inline is Span ? ConversationInlineHelpers.ExtractWordFormRunFromSpan( inline as Span ) : null;
+            if( wordFormRun != null )
+                return IsRevealed( wordFormRun );
 
             // Treated as revealed when there is no text effect, or when the first effect covers
             // zero positions.
