@@ -7,7 +7,7 @@ namespace ConversationBase
     public static int EnumToInt(this object enumValue)
     {
       // Anything that is not an enum maps to 0.
-      return enumValue is Enum ? Convert.ToInt32(enumValue) : (int) 0;
+      return enumValue is Enum ? Convert.ToInt32(enumValue) : 0;
     }
 
     public static int EnumToInt(this Enum enumValue)

@@ -158,7 +158,7 @@ namespace ConversationBase {
         /// </summary>
         private static bool IsBitSet(byte[] bytes, int bitpos) {
             int bytepos = bitpos / BITSPERBYTE;
-            byte bit = (byte)1;
+            byte bit = 1;
             // Bits are stored least significant first within each byte, e.g. bit 10 is byte 1 with
             // mask 1<<2. Serialized data depends on this layout.
             byte shifter = (byte) (bitpos % BITSPERBYTE);
@@ -183,7 +183,7 @@ namespace ConversationBase {
             }
 
             int    bytepos = bitpos / BITSPERBYTE;
-            byte   bit = (byte)1;
+            byte   bit = 1;
             byte   shifter = (byte) (bitpos % BITSPERBYTE);
 
             bit <<= shifter;
