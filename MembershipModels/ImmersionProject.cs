@@ -150,7 +150,7 @@ namespace MembershipModels
             var numPerHalfHour = DefaultNumWordsToCapturePerHalfHour;
             if (NumWordsToCapturePerHalfHour > 0 && NumWordsToCapturePerHalfHour < 40)
                 numPerHalfHour = NumWordsToCapturePerHalfHour;
-            return (int)Math.Ceiling((double)minutesOfVideoViewed / (double)30 * (double)numPerHalfHour);
+            return (int)Math.Ceiling((double)minutesOfVideoViewed / 30 * numPerHalfHour);
         }
 
 
@@ -410,7 +410,7 @@ namespace MembershipModels
                 // The result is unused, but the call recomputes the straddle flags on every entry.
                 CalculateMinutesForBlocksCompleted(throughBlockNumber);
                 var numBlocksCompleted = (double)(throughBlockNumber + 1);
-                var remainingBlocks = (double)blockCommitment - (double)numBlocksCompleted;
+                var remainingBlocks = blockCommitment - numBlocksCompleted;
 
                 var start = GetBoundaryDate(BoundaryCondition.Minimum);
                 var calendarEnd = end;
@@ -605,7 +605,7 @@ namespace MembershipModels
                 // The partial count could actually be more if there is no straddle,
                 // but this allows us to count individual entries that are less than a block.
                 // This has the effect of keeping the graph smoother and more realistic.
-                partialBlock = (double)blockMinutes / (double)blockSizeInMinutes;
+                partialBlock = (double)blockMinutes / blockSizeInMinutes;
             }
 
             return completed + partialBlock;

@@ -114,7 +114,7 @@ namespace MembershipModels.Mergeables
 							result.UserId = elements[i];
 							break;
 						case 1:
-							result.Name = (String)elements[i];
+							result.Name = elements[i];
 							break;
 						case 2:
 							if (Int32.TryParse(elements[i], out version))
