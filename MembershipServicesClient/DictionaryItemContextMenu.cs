@@ -38,7 +38,7 @@ namespace MembershipServicesClient
         {
             if (_control != null)
             {
-                (_control as Control).ContextMenu = null;
+                _control.ContextMenu = null;
                 MenuParent = null;
             }
         }

@@ -236,8 +236,7 @@ namespace MembershipServicesClient
 
 		public async Task SendEmail(MailMessageLite2 mail)
 		{
-			var x = await PostObject<MailMessageLite2>(mail, "api/messages").ConfigureAwait(false);
-			return;
+			await PostObject<MailMessageLite2>(mail, "api/messages").ConfigureAwait(false);
 		}
 
 		public async Task<DesktopMembershipAccount> GetMemberAccount(AppUser user)

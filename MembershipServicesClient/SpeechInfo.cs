@@ -72,8 +72,6 @@ namespace MembershipServicesClient
     /// </summary>
     public static MicInfo GetMicInfo()
     {
-      string micStatusError = string.Empty;
-      string ret = System.Environment.NewLine;
       MicInfo micInfo = new MicInfo();
       try
       {
