@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Xml.Serialization;
-using System.CodeDom.Compiler;
 using System.Threading;
 using ProtoBuf;
 using System.Text;

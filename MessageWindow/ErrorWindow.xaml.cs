@@ -134,10 +134,8 @@ namespace MessageWindow
         {
             DateTime now = DateTime.Now;
             // {3,2} and {4,2} pad the hour and minute to width 2 with spaces, not zeros, e.g.
-            // 9:05:07 on 3 Feb 2024 gives "ErrorMessage_2024-2-3- 9- 5-7.txt". The outer
-            // string.Format is handed the already formatted text, so braces in it would make it
-            // throw.
-            return "ErrorMessage_" + string.Format(string.Format("{0}-{1}-{2}-{3,2}-{4,2}-{5}.txt", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second));
+            // 9:05:07 on 3 Feb 2024 gives "ErrorMessage_2024-2-3- 9- 5-7.txt".
+            return "ErrorMessage_" + string.Format("{0}-{1}-{2}-{3,2}-{4,2}-{5}.txt", now.Year, now.Month, now.Day, now.Hour, now.Minute, now.Second);
         }
     }
 }

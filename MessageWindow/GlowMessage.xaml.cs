@@ -29,8 +29,8 @@ namespace MessageWindow
         /// Size 11 selects the small glow style; the first line at 12 or more, or the second line
         /// above 12, selects the large style.
         /// </summary>
-        private const double _defaultFontSize1 = 11;
-        private const double _defaultFontSize2 = 12;
+        private const double _defaultMessageFontSize = 11;
+        private const double _defaultMessageTwoFontSize = 12;
 
         public GlowMessage()
         {
@@ -42,8 +42,8 @@ namespace MessageWindow
             _brushPink = new SolidColorBrush(Colors.MistyRose);
             _brushRed = new SolidColorBrush(Colors.Red);
             // Both sizes are read on each Show, so changes take effect on the next message.
-            this.MessageFontSize = _defaultFontSize1;
-            this.MessageTwoFontSize = _defaultFontSize2;
+            this.MessageFontSize = _defaultMessageFontSize;
+            this.MessageTwoFontSize = _defaultMessageTwoFontSize;
         }
 
         // Provide CLR accessors for the event
@@ -137,7 +137,7 @@ namespace MessageWindow
             Style textStyle;
             // For example, sizes 11 and 12 keep the small style, 12 and 12 take the large style,
             // and 11 and 13 take the large style.
-            if (this.MessageFontSize >= _defaultFontSize2 || this.MessageTwoFontSize > _defaultFontSize2)
+            if (this.MessageFontSize >= _defaultMessageTwoFontSize || this.MessageTwoFontSize > _defaultMessageTwoFontSize)
             {
                 textStyle = GlowMessageGrid.FindResource("GlowStyleLarge") as Style;
             }
@@ -211,7 +211,7 @@ namespace MessageWindow
 
 
             Style textStyle;
-            if (this.MessageFontSize >= _defaultFontSize2 || this.MessageTwoFontSize > _defaultFontSize2)
+            if (this.MessageFontSize >= _defaultMessageTwoFontSize || this.MessageTwoFontSize > _defaultMessageTwoFontSize)
             {
                 textStyle = GlowMessageGrid.FindResource("GlowStyleLarge") as Style;
             }

@@ -1,5 +1,4 @@
 using System;
-using System.CodeDom.Compiler;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
@@ -7,16 +6,15 @@ using System.Windows.Controls;
 using System.Windows.Documents;
 using System.Windows.Input;
 using System.Windows.Interop;
-using System.Windows.Markup;
 using System.Windows.Threading;
 using System.Windows.Media.Effects;
 
 namespace MessageWindow
 {
     /// <summary>
-    /// Interaction logic for Progress.xaml
+    /// Interaction logic for ProgressMsg.xaml
     /// </summary>
-    public partial class ProgressMsg : Window, IComponentConnector
+    public partial class ProgressMsg : Window
     {
         /// <summary>
         /// Used for hiding the "close" menu until async is working correctly
