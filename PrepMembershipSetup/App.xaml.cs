@@ -125,15 +125,6 @@ namespace PrepMembershipSetup
 
         private async void ReportUnhandledException(Exception ex)
         {
-            // Try and get the main window, however if the error was thrown because the main window never got created, then it will be null, but exception won't be thrown
-            try
-            {
-                var tmp = Application.Current.MainWindow;
-            }
-            catch (Exception)
-            {
-            }
-
             try
             {
                 string msgText, stackTrace;
@@ -170,13 +161,13 @@ namespace PrepMembershipSetup
                 else
                 {
                     // Leave the application since it can't run.
-                    MessageBox.Show(string.Format("The application must exit:\n\nPlease contact Technical Support if this problem continues."), ConversationLogger.EventSourceName??string.Empty, MessageBoxButton.OK, MessageBoxImage.Stop);
+                    MessageBox.Show("The application must exit:\n\nPlease contact Technical Support if this problem continues.", ConversationLogger.EventSourceName??string.Empty, MessageBoxButton.OK, MessageBoxImage.Stop);
                 }
             }
-            catch (Exception Exc)
+            catch (Exception exc)
             {
                 // This should never happen, but what can you say?
-                MessageBox.Show("There was an error processing another error: " + Exc.Message, _defaultMessageBoxTitle);
+                MessageBox.Show("There was an error processing another error: " + exc.Message, _defaultMessageBoxTitle);
             }
             finally
             {
