@@ -150,7 +150,7 @@ namespace MembershipModels
             var numPerHalfHour = DefaultNumWordsToCapturePerHalfHour;
             if (NumWordsToCapturePerHalfHour > 0 && NumWordsToCapturePerHalfHour < 40)
                 numPerHalfHour = NumWordsToCapturePerHalfHour;
-            return (int)Math.Ceiling((double)minutesOfVideoViewed / 30 * numPerHalfHour);
+            return (int)Math.Ceiling((double)minutesOfVideoViewed / min_per_half_hour * numPerHalfHour);
         }
 
 
@@ -917,7 +917,7 @@ namespace MembershipModels
                 ip = new ImmersionProject();
                 ip.Filespec = filespec;
                 ip.IsModified = true;
-                ip.VersionNumber = 10000;  // This deprecates the former Xml IPs as of Version 19.6
+                ip.VersionNumber = TransportPackage.MinimumVersionNumber;  // This deprecates the former Xml IPs as of Version 19.6
                 // A missing file is created at once as an empty project.
                 ip.Save(ip.Filespec);
             }    

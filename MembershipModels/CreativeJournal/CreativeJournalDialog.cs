@@ -397,7 +397,7 @@ namespace MembershipModels.CreativeJournal
         cj = new CreativeJournalDialog();
         cj.Filespec = filespec;
         cj.IsModified = true;
-        cj.VersionNumber = 10000;
+        cj.VersionNumber = TransportPackage.MinimumVersionNumber;
         cj.Save(cj.Filespec);
       }
 

@@ -163,7 +163,7 @@ namespace MembershipModels.LorreZo
                 results = new DialogExchangeUserResults();
                 results.Filespec = filespec;
                 results.IsModified = true;
-                results.VersionNumber = 10000;
+                results.VersionNumber = TransportPackage.MinimumVersionNumber;
                 results.Save(results.Filespec);
             }
             return results;
