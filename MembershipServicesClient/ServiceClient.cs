@@ -72,7 +72,7 @@ namespace MembershipServicesClient
 			WebToken = webToken;
 			var pwd = string.IsNullOrWhiteSpace(password) ? MachineIdentifier.UnprotectString(CurrentUser.DesktopKey) : password;
 			_accessToken = EncodeBasicAuthCredentials(CurrentUser.UserName, pwd);
-			CurrentUser.IsValid = (string.IsNullOrWhiteSpace(WebToken)? false : true);
+			CurrentUser.IsValid = !string.IsNullOrWhiteSpace(WebToken);
 		}
 
 		/// <summary>
@@ -1724,8 +1724,7 @@ namespace MembershipServicesClient
 		{
 			//let viewer user decide what to display help in. but always show at the user registration section
 			string path = Path.Combine(ConversationLogger.AssemblyDirectory, MembershipHelpManager.GetHelpFileName(MembershipHelpManager.HelpFile.Membership, MembershipHelpManager.HelpFileFormat.chm));
-			const int memberRegistrationTopicId = 1;
-			var topic = memberRegistrationTopicId.ToString();
+			var topic = MembershipHelpManager.HelpId(HlpLogin.LogintoyourAccount).ToString();
 			Help.ShowHelp(null, path, HelpNavigator.TopicId, topic);
 		}
 		/// <summary>
