@@ -65,10 +65,10 @@ namespace IxtaTo
 
         /// <summary>
         /// Each pronoun is followed by one "~", so entries start every 3 characters here and every
-        /// 4 in objectPronouns3. The loops below depend on that spacing.
+        /// 4 in threeLetterObjectPronouns. The loops below depend on that spacing.
         /// </summary>
-        private const string objectPronouns2 = "se~le~la~lo~te~me";
-        private const string objectPronouns3 = "les~las~los~nos";
+        private const string twoLetterObjectPronouns = "se~le~la~lo~te~me";
+        private const string threeLetterObjectPronouns = "les~las~los~nos";
 
         public LinguisticSearchOptions()
         {
@@ -116,9 +116,9 @@ namespace IxtaTo
             if (searchSpec.Length >= 4)
             {
                 // The length limit keeps at least two characters once the pronoun is removed.
-                for (int i = 0; i < objectPronouns2.Length - 1; i += 3)
+                for (int i = 0; i < twoLetterObjectPronouns.Length - 1; i += 3)
                 {
-                    if (searchSpec.EndsWith(objectPronouns2.Substring(i, 2)))
+                    if (searchSpec.EndsWith(twoLetterObjectPronouns.Substring(i, 2)))
                     {
                         tryThis = searchSpec.Substring(0, searchSpec.Length - 2);
                         return true;
@@ -129,9 +129,9 @@ namespace IxtaTo
             // then the group of three character object pronounds
             if (searchSpec.Length >= 5)
             {
-                for (int i = 0; i < objectPronouns3.Length - 1; i += 4)
+                for (int i = 0; i < threeLetterObjectPronouns.Length - 1; i += 4)
                 {
-                    if (searchSpec.EndsWith(objectPronouns3.Substring(i, 3)))
+                    if (searchSpec.EndsWith(threeLetterObjectPronouns.Substring(i, 3)))
                     {
                         tryThis = searchSpec.Substring(0, searchSpec.Length - 3);
                         return true;
