@@ -89,10 +89,10 @@ namespace ConversationBase
 
         internal static bool IsCurrentOSContains( string name )
         {
-            using( RegistryKey windowsNTWgKey = Registry.LocalMachine.OpenSubKey( @"SOFTWARE\Microsoft\Windows NT\CurrentVersion" ) )
-            if(windowsNTWgKey != null)
+            using( RegistryKey windowsNTKey = Registry.LocalMachine.OpenSubKey( @"SOFTWARE\Microsoft\Windows NT\CurrentVersion" ) )
+            if(windowsNTKey != null)
             {
-                var productName = ( string ) windowsNTWgKey.GetValue( "ProductName" );
+                var productName = ( string ) windowsNTKey.GetValue( "ProductName" );
                 // Plain substring test on ProductName, so "Windows 10 Pro" matches "Windows 10".
                 return productName.Contains( name );
             }
