@@ -141,10 +141,10 @@ namespace InlineFormatter
             }
 
             // Add any remaining text.
-            var newInlines2 = CreatePendingInline(accumulators, baseStyle, hyperlinkMethod);
-            if (newInlines2 != null)
+            var remainingInlines = CreatePendingInline(accumulators, baseStyle, hyperlinkMethod);
+            if (remainingInlines != null)
             {
-                returnList.AddRange(newInlines2);
+                returnList.AddRange(remainingInlines);
             }
 
             return returnList;
@@ -227,14 +227,10 @@ namespace InlineFormatter
             {
                 foreach (SetterBase s in baseStyle.Setters)
                 {
-                    if (s is Setter && ((Setter)s).Property.Name.Equals("FontSize"))
+                    if (s is Setter setter && setter.Property.Name.Equals("FontSize"))
                     {
-                        Setter setter = s as Setter;
-                        if (setter != null)
-                        {
-                            initialFontSize = Convert.ToDouble(setter.Value);
-                            break;
-                        }
+                        initialFontSize = Convert.ToDouble(setter.Value);
+                        break;
                     }
                 }
             }
@@ -355,19 +351,19 @@ namespace InlineFormatter
             string linkText = string.Empty;
             string linkUrl = string.Empty;
 
-            bool riddingLinkText = false;
-            bool riddingLinkURL = false;
+            bool readingLinkText = false;
+            bool readingLinkURL = false;
 
             if (UrlHelp == null) { UrlHelp = SimpleInlineFormatter.GetUrlHelp(false); }
 
             foreach (char c in text)
             {
-                if (riddingLinkText)
+                if (readingLinkText)
                 {
                     if (c == '=')
                     {
-                        riddingLinkText = false;
-                        riddingLinkURL = true;
+                        readingLinkText = false;
+                        readingLinkURL = true;
                     }
                     else
                     {
@@ -376,11 +372,11 @@ namespace InlineFormatter
                     continue;
                 }
 
-                if (riddingLinkURL)
+                if (readingLinkURL)
                 {
                     if (c == '^')
                     {
-                        riddingLinkURL = false;
+                        readingLinkURL = false;
                         URLTranslator u = UrlHelp.GetWebURL(linkUrl);
 
                         if (linkUrl.StartsWith(string.Empty + _internalHyperlinkTargetFlag))
@@ -412,7 +408,7 @@ namespace InlineFormatter
                     // Run.
                     returnInlines.Add(new Run { Text = linkPrefixText, Style = baseStyle});
                     linkPrefixText = string.Empty;
-                    riddingLinkText = true;
+                    readingLinkText = true;
                     continue;
                 }
 
@@ -420,7 +416,7 @@ namespace InlineFormatter
             }
 
             // An '@' without a complete link definition after it (an e-mail address) stays as text.
-            if (riddingLinkText || riddingLinkURL) { linkPrefixText += _startHyperlink + linkText + (riddingLinkURL ? "=" + linkUrl : string.Empty); }
+            if (readingLinkText || readingLinkURL) { linkPrefixText += _startHyperlink + linkText + (readingLinkURL ? "=" + linkUrl : string.Empty); }
             if (linkPrefixText.Length > 0) { returnInlines.Add(new Run { Text = linkPrefixText, Style = baseStyle }); }
             return returnInlines;
         }
