@@ -480,7 +480,7 @@ namespace MembershipServicesClient
 				using (HttpClient client = new HttpClient())
 				{
 					CheckHttpRequestGate();
-					var objJson = JsonConvert.SerializeObject(package).ToString();
+					var objJson = JsonConvert.SerializeObject(package);
 					SetHeaders(client);
 					client.DefaultRequestHeaders.Accept.Clear();
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -761,7 +761,7 @@ namespace MembershipServicesClient
 			{
 				// The service reports a missing object with the sentinel body "DataNotFound" and
 				// status 200, so it has to be tested before decoding.
-				if (result == "DataNotFound")
+				if (result == TransportPackage.DataNotFound)
 				{
 					this.Message = id + " not found S3: Miscellaneous data";
 					return false;
@@ -1098,7 +1098,7 @@ namespace MembershipServicesClient
 		}
 		public static string JsonSerialize<T>(T obj)
 		{
-			var strJson = JsonConvert.SerializeObject(obj).ToString();
+			var strJson = JsonConvert.SerializeObject(obj);
 			return strJson;
 		}
 
@@ -1114,7 +1114,7 @@ namespace MembershipServicesClient
 				using (HttpClient client = new HttpClient())
 				{
 					CheckHttpRequestGate();
-					string objJson = JsonConvert.SerializeObject(obj).ToString();
+					string objJson = JsonConvert.SerializeObject(obj);
 					if (typeof(T) == typeof (DesktopAppRegistration))
 					{
 						var tempAccessToken = EncodeBasicAuthCredentials("a", "b");
@@ -1171,7 +1171,7 @@ namespace MembershipServicesClient
 				using (HttpClient client = new HttpClient())
 				{
 					CheckHttpRequestGate();
-					string objJson = JsonConvert.SerializeObject(obj).ToString();
+					string objJson = JsonConvert.SerializeObject(obj);
 					SetHeaders(client);
 					client.DefaultRequestHeaders.Accept.Clear();
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
@@ -1219,7 +1219,7 @@ namespace MembershipServicesClient
 				using (HttpClient client = new HttpClient())
 				{
 					CheckHttpRequestGate();
-					string objJson = JsonConvert.SerializeObject(obj).ToString();
+					string objJson = JsonConvert.SerializeObject(obj);
 					SetHeaders(client);
 					client.DefaultRequestHeaders.Accept.Clear();
 					client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
