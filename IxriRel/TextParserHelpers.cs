@@ -805,9 +805,9 @@ namespace IxriRel
                             metaDataString);
 
                     // Infinitive
-                    string error2 = ValidateInfinitive(toValidate, metaDataString);
-                    if (error2.Length > 0) {
-                        return error2;
+                    string infinitiveError = ValidateInfinitive(toValidate, metaDataString);
+                    if (infinitiveError.Length > 0) {
+                        return infinitiveError;
                     }
 
                     // Check for multiple verbs in grammar string.
@@ -815,15 +815,14 @@ namespace IxriRel
                     try {
                         // Grammar.Parse throws on unknown tokens; that is returned as an error
                         // message rather than propagated.
-                        Grammar item2 = Grammar.Parse(toValidate);
-                        if (item2 is Verb) {
+                        Grammar grammar = Grammar.Parse(toValidate);
+                        if (grammar is Verb) {
                             if (verbAlreadyPresent)
                                 return String.Format("Invalid grammar string; it contains more than one verb: {0}", metaDataString);
                             verbAlreadyPresent = true;
                         }
 
-                        if (item2 is Pronoun) {
-                            var p = (Pronoun)item2;
+                        if (grammar is Pronoun p) {
                             if (p.Style == PronounObjectStyle.Concatenated)
                                 hasInfinitive = true;
                             if (p.Style == PronounObjectStyle.SeparateWord)
@@ -832,7 +831,7 @@ namespace IxriRel
                                 hasSubjectObjectVoice = true;
                         }
 
-                        if (item2 is Participle) {
+                        if (grammar is Participle) {
                             participleAlreadyPresent = true;
                         }
                     }
