@@ -216,13 +216,11 @@ namespace FlowDocFormatter
 
 		protected Style FindInlineStyle(string name)
 		{
-			var searchBasicStyles = false;
-
 			// We always search the application first for styles, then the window that was passed to the constructor
 			Style style = Application.Current.TryFindResource(name) as Style;
 			// The application resources take precedence. The window given to the constructor is
 			// searched only when the application has no style under this name.
-			if (style == null) { style = _styleResources.TryFindResource(name) as Style; searchBasicStyles = style != null; }
+			if (style == null) { style = _styleResources.TryFindResource(name) as Style; }
 			if (style != null)
 				return style;
 
