@@ -131,20 +131,13 @@ namespace FlowDocFormatter
 		// This method creates the FlowDocument for the Conjugation/Miscellaneous window as well as from a list of strings
 		public FlowDocument GetMiscellaneousDoc(FlowDocument flowDoc, List<string> items, string title)
 		{
-			new Thickness(0d, 1d, 0d, 6d);
-			new Thickness(0d, 1d, 16d, 16d);
 			var topMargin8 = new Thickness(0d, 8d, 0d, 3d);
-			new Thickness(8d, 8d, 8d, 12d);
-			var paraMargin16 = new Thickness(28d, 8d, 28d, 8d);
-			GetReportStyle(18);
-			var styleTest6 = GetReportStyle(13); // This one handles Miscellaneous paragraph text
+			var itemMargin = new Thickness(28d, 8d, 28d, 8d);
+			var itemStyle = GetReportStyle(13); // This one handles Miscellaneous paragraph text
 
 			// The document font is set before any blocks are added, so all paragraphs inherit it
 			// unless their style overrides it.
 			flowDoc.FontFamily = _defaultFontFamily;
-
-			GetBasicStyle(BasicStyle.Text);
-			GetBasicStyle(BasicStyle.Heading2);
 
 			// The custom inline handler is attached only while this document is built, and
 			// detached again below. An exception between here and the detach would leave
@@ -161,7 +154,7 @@ namespace FlowDocFormatter
 
 			foreach (var text in items)
 			{
-				para = CreateSmartParagraph(text, styleTest6, paraMargin16);
+				para = CreateSmartParagraph(text, itemStyle, itemMargin);
 				flowDoc.Blocks.Add(para);
 			}
 
@@ -478,8 +471,7 @@ namespace FlowDocFormatter
 		protected static List CreateSmartList(IList<string> list, TextMarkerStyle markerStyle, Style style, Thickness itemMargin, int listMargin = 3)
 		{
 			// The single number becomes a uniform Thickness on all four sides.
-			var itemMargin2 = new Thickness(listMargin);
-			return CreateSmartList(list, markerStyle, style, itemMargin, itemMargin2);
+			return CreateSmartList(list, markerStyle, style, itemMargin, new Thickness(listMargin));
 		}
 
 		protected static List CreateSmartList(IList<string> list, TextMarkerStyle markerStyle, Style style, Thickness itemMargin, Thickness listMargin)
