@@ -451,8 +451,6 @@ namespace PrepMembershipSetup
             flowDoc.PagePadding = new Thickness(3.0);
 
             var reportStyle = GetReportStyle(14);
-            // The style returned here is discarded.
-            GetReportStyle(13);
             var reportStyle2 = GetReportStyle(18);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
             Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
