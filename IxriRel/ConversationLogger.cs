@@ -557,12 +557,10 @@ namespace IxriRel
 			var callstack = showCallStack ? GetStackTrace(Config.DebugCallStackDepth) : string.Empty;
 			// LogTrace names the method that called the public LogDebugInfo overload, not this
 			// method.
-			string method = null;
-
-			string debug = null;
+			string method;
 
 			// if the last arg is null, then user meant the extra information in the msg arg
-			debug = LogTrace(out method, args);
+			string debug = LogTrace(out method, args);
 
 			var debuginfo = new LogItemDebug(message, method, debug, callstack);
 
