@@ -46,7 +46,6 @@ namespace PrepMembershipSetup
             flowDoc.FontFamily = _defaultFontFamily;
             flowDoc.PagePadding = new Thickness(3.0);
 
-            var smallStyle = GetReportStyle(14);
             Thickness imageBorder = new Thickness(1, 1, 1, 1);
 
             Paragraph p;
@@ -76,14 +75,14 @@ namespace PrepMembershipSetup
             // Integer division plus one. For 7 words, 7/3+1 = 3 rows, and the last row holds one
             // word. For 6 words the count is also 3 rows, and the third row gets no cells.
             int tableRows = ((wordList.Count / 3) + 1);
-            string[,] words3 = new string[tableRows, 3];
+            string[,] cellWords = new string[tableRows, 3];
             int colCounter = 0;
             int rowCounter = 0;
             for (int counter = 0; counter < wordList.Count; counter++)
             {
                 // rowCounter never reaches tableRows, because a full row only moves on after its
                 // third word and the extra row covers the remainder.
-                words3[rowCounter, colCounter] = wordList[counter];
+                cellWords[rowCounter, colCounter] = wordList[counter];
                 colCounter++;
                 if (colCounter == 3)
                 {
@@ -101,23 +100,23 @@ namespace PrepMembershipSetup
                 {
                     // Array slots that were never filled stay null and get no cell. A short last
                     // row therefore has fewer than three cells rather than blank ones.
-                    if (String.IsNullOrWhiteSpace(words3[rowNum, colNum]))
+                    if (String.IsNullOrWhiteSpace(cellWords[rowNum, colNum]))
                     {
                         //don't add
                         continue;
                     }
                     //Handle word|translation
-                    string words = words3[rowNum, colNum];
+                    string words = cellWords[rowNum, colNum];
                     Paragraph para = new Paragraph();
                     // RemoveEmptyEntries means "casa|" splits into a single part. It then falls to
                     // the else branch and is shown whole, with the pipe, as is "a|b|c" with its
                     // three parts.
-                    string[] words2 = words.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
+                    string[] wordAndTranslation = words.Split(new char[] { '|' }, StringSplitOptions.RemoveEmptyEntries);
                     // Only an exact word/translation pair gets the two-run layout.
-                    if (words2.Length == 2)
+                    if (wordAndTranslation.Length == 2)
                     {
-                        para.Inlines.Add(new Run(words2[0]) { Style = style });
-                        para.Inlines.Add(new Italic(new Run(words2[1]) { Style = style, Foreground = Brushes.DarkGray }));
+                        para.Inlines.Add(new Run(wordAndTranslation[0]) { Style = style });
+                        para.Inlines.Add(new Italic(new Run(wordAndTranslation[1]) { Style = style, Foreground = Brushes.DarkGray }));
                     }
                     else
                     {
@@ -149,9 +148,8 @@ namespace PrepMembershipSetup
             flowDoc.PagePadding = new Thickness(3.0);
 
             var reportStyle = GetReportStyle(14);
-            var reportStyle2 = GetReportStyle(18);
+            var subheadingStyle = GetReportStyle(18);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
-            Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
             Style headingStyle = GetBasicStyle(BasicStyle.Heading);
             // Each call to GetReportStyle is used as a fresh Style that gets extra setters. The
             // maroon, italic, yellow-background look only applies to paragraphs given
@@ -187,7 +185,7 @@ namespace PrepMembershipSetup
             p = CreateSmartParagraph($"|Note|: If you have already installed the #Language Pack for Spain# and restarted Windows, you should already have the #Spanish Keyboard for Spain# installed. If you haven't installed the #Language Pack for Spain# you should do so now and then return here if, for some reason, you want to use a Spanish Keyboard for another country.", emphasisStyle, titleBorder, null);
             flowDoc.Blocks.Add(p);
 
-            p = CreateSmartParagraph($"Keyboard Layouts", reportStyle2, paragraphMargin, null);
+            p = CreateSmartParagraph($"Keyboard Layouts", subheadingStyle, paragraphMargin, null);
             p.TextAlignment = TextAlignment.Center;
             flowDoc.Blocks.Add(p);
 
@@ -223,7 +221,7 @@ namespace PrepMembershipSetup
             p.Inlines.Add(container);
             flowDoc.Blocks.Add(p);
 
-            p = CreateSmartParagraph($"Installation Instructions for Latin American Keyboard", reportStyle2, paragraphMargin, null);
+            p = CreateSmartParagraph($"Installation Instructions for Latin American Keyboard", subheadingStyle, paragraphMargin, null);
             p.TextAlignment = TextAlignment.Center;
             flowDoc.Blocks.Add(p);
 
@@ -310,7 +308,6 @@ namespace PrepMembershipSetup
 
             var reportStyle = GetReportStyle(14);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
-            Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
             Style headingStyle = GetBasicStyle(BasicStyle.Heading);
             var emphasisStyle = GetReportStyle(13);
             Setter s = new Setter() { Property = Run.ForegroundProperty, Value = Brushes.Maroon };
@@ -451,25 +448,16 @@ namespace PrepMembershipSetup
             flowDoc.PagePadding = new Thickness(3.0);
 
             var reportStyle = GetReportStyle(14);
-            var reportStyle2 = GetReportStyle(18);
+            var subheadingStyle = GetReportStyle(18);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
-            Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
             Style headingStyle = GetBasicStyle(BasicStyle.Heading);
-            var emphasisStyle = GetReportStyle(13);
-            Setter s = new Setter() { Property = Run.ForegroundProperty, Value = Brushes.Maroon };
-            emphasisStyle.Setters.Add(s);
-            Setter s2 = new Setter() { Property = Run.FontStyleProperty, Value = FontStyles.Italic };
-            emphasisStyle.Setters.Add(s2);
-            Setter s3 = new Setter() { Property = Run.BackgroundProperty, Value = Brushes.Yellow };
-            emphasisStyle.Setters.Add(s3);
-            Thickness titleBorder = new Thickness(16, 30, 16, 30);
 
             Paragraph p;
             p = CreateSmartParagraph("Speakers and a microphone are essential for your Membership Activities", headingStyle, paragraphMargin, null);
             p.TextAlignment = TextAlignment.Center;
             flowDoc.Blocks.Add(p);
 
-            p = CreateSmartParagraph($"Using Microphones in |{MembershipHelpers.NameTag(UserFriendlyNameTags.MembershipActivities)}| Apps", reportStyle2, paragraphMargin, null);
+            p = CreateSmartParagraph($"Using Microphones in |{MembershipHelpers.NameTag(UserFriendlyNameTags.MembershipActivities)}| Apps", subheadingStyle, paragraphMargin, null);
             p.TextAlignment = TextAlignment.Center;
             flowDoc.Blocks.Add(p);
 
@@ -550,7 +538,7 @@ namespace PrepMembershipSetup
             p = CreateSmartParagraph("", reportStyle, paragraphMargin, null);
             flowDoc.Blocks.Add(p);
 
-            p = CreateSmartParagraph($"Using Speakers, headphones and earbuds with |{MembershipHelpers.NameTag(UserFriendlyNameTags.MembershipActivities)}| Apps", reportStyle2, paragraphMargin, null);
+            p = CreateSmartParagraph($"Using Speakers, headphones and earbuds with |{MembershipHelpers.NameTag(UserFriendlyNameTags.MembershipActivities)}| Apps", subheadingStyle, paragraphMargin, null);
             p.TextAlignment = TextAlignment.Center;
             flowDoc.Blocks.Add(p);
 
@@ -587,16 +575,7 @@ namespace PrepMembershipSetup
 
             var reportStyle = GetReportStyle(14);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
-            Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
             Style headingStyle = GetBasicStyle(BasicStyle.Heading);
-            var emphasisStyle = GetReportStyle(13);
-            Setter s = new Setter() { Property = Run.ForegroundProperty, Value = Brushes.Maroon };
-            emphasisStyle.Setters.Add(s);
-            Setter s2 = new Setter() { Property = Run.FontStyleProperty, Value = FontStyles.Italic };
-            emphasisStyle.Setters.Add(s2);
-            Setter s3 = new Setter() { Property = Run.BackgroundProperty, Value = Brushes.Yellow };
-            emphasisStyle.Setters.Add(s3);
-            Thickness titleBorder = new Thickness(16, 30, 16, 30);
             int contentWidth = 600;
 
             Paragraph p;
@@ -688,16 +667,7 @@ namespace PrepMembershipSetup
 
             var reportStyle = GetReportStyle(14);
             Thickness paragraphMargin = new Thickness(8, 12, 8, 12);
-            Thickness overallDocPadding = new Thickness(8, 16, 8, 8);
             Style headingStyle = GetBasicStyle(BasicStyle.Heading);
-            var emphasisStyle = GetReportStyle(13);
-            Setter s = new Setter() { Property = Run.ForegroundProperty, Value = Brushes.Maroon };
-            emphasisStyle.Setters.Add(s);
-            Setter s2 = new Setter() { Property = Run.FontStyleProperty, Value = FontStyles.Italic };
-            emphasisStyle.Setters.Add(s2);
-            Setter s3 = new Setter() { Property = Run.BackgroundProperty, Value = Brushes.Yellow };
-            emphasisStyle.Setters.Add(s3);
-            Thickness titleBorder = new Thickness(16, 30, 16, 30);
             int contentWidth = 600;
 
             Paragraph p;
